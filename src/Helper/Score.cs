@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+
+namespace Melrivik.Helper {
+    /// <summary>
+    /// Represents a single high score value
+    /// </summary>
+    public class Score {
+
+        #region Properties
+        /// <summary>
+        /// Gets or sets the position in the high score list
+        /// </summary>
+        public int Position { get; set; }
+
+        /// <summary>
+        /// Gets or sets the display name
+        /// </summary>
+        public string Name { get; set; } = string.Empty;
+
+        /// <summary>
+        /// Gets or sets the display score1
+        /// </summary>
+        public string Score1 { get; set; } = string.Empty;
+
+        /// <summary>
+        /// Gets or sets the score2
+        /// </summary>
+        public int Score2 { get; set; }
+        #endregion
+
+        /// <summary>
+        /// Instantiates a new Score
+        /// </summary>
+        /// <param name="scoreString">The score string from the server</param>
+        public Score(string scoreString) {
+            string[] scores = scoreString.Split('|');
+
+            if (scores.Length == 4) {
+                Position = int.Parse(scores[0]);
+                Name = scores[1];
+
+                int total = int.Parse(scores[2]);
+                int h = (int)total / 3600;
+                int m = (int)(total - (h * 3600)) / 60;
+                int s = (int)total - (h * 3600) - (m * 60);
+
+                Score1 = $"{h.ToString("00")}h {m.ToString("00")}m {s.ToString("00")}s";
+                Score2 = int.Parse(scores[3]);
+            }
+        }
+    }
+}

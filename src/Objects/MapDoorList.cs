@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Melrivik.Objects
+{
+    public class MapDoorList : List<MapDoor>
+    {
+    }
+}
