@@ -1,4 +1,4 @@
-using static Melrivik.Manager.SoundManager;
+using static Melrivik.Helper.SoundManager;
 
 namespace Melrivik.Helper {
     /// <summary>

@@ -200,6 +200,14 @@ namespace Melrivik.Iso
         }
 
         /// <summary>
+        /// Retrieves a frame without loading its entity type first.
+        /// </summary>
+        public RenderTarget2D GetEntityFrame(FrameType frameType, string entityType, int index, bool mandatory)
+        {
+            return GetEntityFrame(frameType, entityType, index, mandatory, false);
+        }
+
+        /// <summary>
         /// Set the animation to use for the entity.
         /// </summary>
         /// <param name="entity">The entity to apply the animation to.</param>

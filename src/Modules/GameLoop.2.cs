@@ -1,7 +1,6 @@
 using Melrivik.Helper;
 using Melrivik.Iso;
 using Melrivik.Objects;
-using Melrivik.States;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;

@@ -1,8 +1,6 @@
 using Melrivik.Helper;
 using Melrivik.Iso;
-using Melrivik.Filing;
 using Melrivik.Physics2D;
-using Melrivik.Types;
 
 namespace Melrivik.Objects
 {

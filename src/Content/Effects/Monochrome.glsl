@@ -1,0 +1,14 @@
+// Paints every opaque pixel (r, g, b).
+uniform vec4 ps_uniforms_vec4[3];
+#define r ps_uniforms_vec4[0].x
+#define g ps_uniforms_vec4[1].x
+#define b ps_uniforms_vec4[2].x
+uniform sampler2D ps_s0;
+varying vec4 vTexCoord0;
+varying vec4 vFrontColor;
+
+void main()
+{
+    vec4 c = texture2D(ps_s0, vTexCoord0.xy);
+    gl_FragColor = vec4(r, g, b, 1.0) * c.w * vFrontColor.w;
+}
