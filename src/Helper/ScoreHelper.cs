@@ -7,9 +7,23 @@ namespace Melrivik.Helper
     /// </summary>
     public static class ScoreHelper
     {
+        /// <summary>
+        /// The character of the game being played, sent with its score.
+        /// </summary>
+        public static string Character { get; private set; } = string.Empty;
+
+        /// <summary>
+        /// The map seed of the game being played, sent with its score.
+        /// </summary>
+        public static string Seed { get; private set; } = string.Empty;
+
+        /// <summary>
+        /// Starts a new game's score.
+        /// </summary>
         public static void Reset(string character, string seed)
         {
-            throw new NotImplementedException("issue 9: leaderboard");
+            Character = character;
+            Seed = seed;
         }
 
         public static WebResult PostScore(string name, int seconds, int percent)

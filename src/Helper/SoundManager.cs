@@ -21,7 +21,8 @@ namespace Melrivik.Helper
             Reject,
             GateLift,
             GateDrop,
-            Slop
+            Slop,
+            Tick
         }
 
         #region Variables

@@ -39,6 +39,20 @@ namespace Melrivik.Modules
             MainMenu.BackgroundBottom = GraphicsManager.LoadTexture("Graphics/Menus/BackgroundBottom");
             MainMenu.SoundBar = GraphicsManager.LoadTexture("Graphics/Menus/SoundBar");
             MainMenu.Palettes = GraphicsManager.LoadTexture("Graphics/Menus/Palettes");
+            GameLoop.Border = GraphicsManager.LoadTexture("Graphics/HUD/Border");
+            GameLoop.BorderTopVine = GraphicsManager.LoadTexture("Graphics/HUD/BorderTopVine");
+            GameLoop.BorderLeftVine = GraphicsManager.LoadTexture("Graphics/HUD/BorderLeftVine");
+            GameLoop.BorderRightVine = GraphicsManager.LoadTexture("Graphics/HUD/BorderRightVine");
+            GameLoop.Life = GraphicsManager.LoadTexture("Graphics/HUD/Life");
+            GameLoop.HudLeft = GraphicsManager.LoadTexture("Graphics/HUD/HudLeft");
+            GameLoop.HudRight = GraphicsManager.LoadTexture("Graphics/HUD/HudRight");
+            GameLoop.MainKeyAnimation = GraphicsManager.LoadTexture("Graphics/HUD/MainKeyAnimation");
+            GameLoop.PopupBorder = GraphicsManager.LoadTexture("Graphics/HUD/PopupBorder");
+            GameLoop.GameOverBorder = GraphicsManager.LoadTexture("Graphics/HUD/GameOverBorder");
+            GameLoop.MapMarker = GraphicsManager.LoadTexture("Graphics/HUD/MapMarker");
+            GameLoop.Shaft = GraphicsManager.LoadTexture("Graphics/HUD/Shaft");
+            GameLoop.CrownStretchV = GraphicsManager.LoadTexture("Graphics/HUD/CrownStretchV");
+            GameLoop.WitchHat = GraphicsManager.LoadTexture("Graphics/HUD/WitchHat");
 
             // The saved state, and from now on the settings are saved at the end
             GameHelper.LoadState(ConfigHelper.State);

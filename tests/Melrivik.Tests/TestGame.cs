@@ -13,12 +13,18 @@ using Xunit;
 namespace Melrivik.Tests
 {
     /// <summary>
-    /// Runs the game (Main, as Program starts it) with a script called on every update, and presses keys for it.
-    /// Settings and logs go to a fresh folder of the test run.
+    /// The one game of the test run (MonoGame 3.8.3 can't make a second game in a process), created as Program
+    /// creates it and advanced frame by frame. A script is called on every update of the game; keys are pressed
+    /// for it. Settings and logs go to a fresh folder of the test run.
     /// </summary>
     public static class TestGame
     {
-        private static readonly List<Keys> _keyboard = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) ?? new List<Keys>();
+        private static readonly List<Keys> _keyboard = new List<Keys>();
+        private static readonly List<(Keys Key, int Updates)> _releases = new List<(Keys, int)>();
+        private static Func<Main, ModuleBase, int, bool> _script;
+        private static int _updates;
+        private static bool _done;
+        private static Main _game;
 
         [ModuleInitializer]
         internal static void UseOwnConfigFolder()
@@ -28,19 +34,61 @@ namespace Melrivik.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
         }
 
-        /// <summary>
-        /// Runs the game until it exits; the script gets the current module and the update count.
-        /// </summary>
-        public static void Run(Action<Main, ModuleBase, int> script, int maxUpdates = 3000)
+        public static Main Game
         {
-            var game = new Main();
-            game.Components.Add(new Script(game, script, maxUpdates));
-            game.Run();
+            get
+            {
+                if (_game == null)
+                {
+                    _game = new Main();
+                    _game.Components.Add(new Script(_game));
+                    typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { _keyboard });
+                    _game.RunOneFrame();
+                }
+
+                return _game;
+            }
+        }
+
+        /// <summary>
+        /// Switches the game to a module, as Main does when a module says Goto.
+        /// </summary>
+        public static void Start(ModuleBase.Modules module)
+        {
+            typeof(Main).GetMethod("SwitchModule", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Game, new object[] { module, false });
+        }
+
+        /// <summary>
+        /// Runs the game until the script, given the current module and the update count, returns true.
+        /// </summary>
+        public static void Run(Func<Main, ModuleBase, int, bool> script, int maxUpdates = 3000)
+        {
+            var game = Game;
+            _script = script;
+            _updates = 0;
+            _done = false;
+
+            while (!_done)
+            {
+                game.RunOneFrame();
+                Assert.True(_updates < maxUpdates, "The script ran out of updates in " + CurrentModule(game).GetType().Name);
+            }
+
+            _keyboard.Clear();
+            _releases.Clear();
         }
 
         public static ModuleBase CurrentModule(Main game)
         {
             return (ModuleBase)typeof(Main).GetField("_currentModule", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+        }
+
+        /// <summary>
+        /// A private field of the game's own objects.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         /// <summary>
@@ -52,19 +100,10 @@ namespace Melrivik.Tests
             _releases.Add((key, 3));
         }
 
-        private static readonly List<(Keys Key, int Updates)> _releases = new List<(Keys, int)>();
-
         private class Script : GameComponent
         {
-            private readonly Action<Main, ModuleBase, int> _script;
-            private readonly int _maxUpdates;
-            private int _updates;
-
-            public Script(Main game, Action<Main, ModuleBase, int> script, int maxUpdates) : base(game)
+            public Script(Main game) : base(game)
             {
-                _script = script;
-                _maxUpdates = maxUpdates;
-                typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static)?.Invoke(null, new object[] { _keyboard });
             }
 
             public override void Update(GameTime gameTime)
@@ -80,9 +119,11 @@ namespace Melrivik.Tests
                     }
                 }
 
-                _updates++;
-                Assert.True(_updates < _maxUpdates, "The script ran out of updates in " + CurrentModule((Main)Game).GetType().Name);
-                _script((Main)Game, CurrentModule((Main)Game), _updates);
+                if (_script != null && !_done)
+                {
+                    _updates++;
+                    _done = _script((Main)Game, CurrentModule((Main)Game), _updates);
+                }
             }
         }
     }
