@@ -67,6 +67,7 @@ namespace Melrivik.Modules
 			// Start from an empty scene and world
 			IsoEngine.Scene.Clear();
 			IsoEngine.Scene = new Scene();
+			IsoEngine.Graphics.SetRenderTarget(null);
 			P2D.World.Clear();
 
 			_objects = new GameObjectList();

@@ -21,6 +21,7 @@ namespace Melrivik.Tests
     {
         private static readonly List<Keys> _keyboard = new List<Keys>();
         private static readonly List<(Keys Key, int Updates)> _releases = new List<(Keys, int)>();
+        private static readonly Queue<Keys> _typed = new Queue<Keys>();
         private static Func<Main, ModuleBase, int, bool> _script;
         private static int _updates;
         private static bool _done;
@@ -76,6 +77,7 @@ namespace Melrivik.Tests
 
             _keyboard.Clear();
             _releases.Clear();
+            _typed.Clear();
         }
 
         public static ModuleBase CurrentModule(Main game)
@@ -100,6 +102,20 @@ namespace Melrivik.Tests
             _releases.Add((key, 3));
         }
 
+        /// <summary>
+        /// Presses the keys one after another.
+        /// </summary>
+        public static void Type(params Keys[] keys)
+        {
+            foreach (var key in keys)
+                _typed.Enqueue(key);
+        }
+
+        /// <summary>
+        /// True once every typed key has been pressed and let go.
+        /// </summary>
+        public static bool Typed => _typed.Count == 0 && _releases.Count == 0;
+
         private class Script : GameComponent
         {
             public Script(Main game) : base(game)
@@ -118,6 +134,9 @@ namespace Melrivik.Tests
                         _releases.RemoveAt(i);
                     }
                 }
+
+                if (_releases.Count == 0 && _typed.Count > 0 && _updates % 4 == 0)
+                    Press(_typed.Dequeue());
 
                 if (_script != null && !_done)
                 {
