@@ -51,6 +51,7 @@ namespace Melrivik.Tests
         [Fact]
         public void OptionsChangeTheSettingsAtOnceWithinTheirBounds()
         {
+            System.IO.File.Delete(ConfigHelper.SettingsFile);
             ConfigHelper.Initialise();
             TestGame.Start(ModuleBase.Modules.MainMenu);
             SoundManager.SoundVolume = 90;
@@ -93,6 +94,7 @@ namespace Melrivik.Tests
         [Fact]
         public void SettingsChangedInTheMenuAreKeptForTheNextStart()
         {
+            System.IO.File.Delete(ConfigHelper.SettingsFile);
             ConfigHelper.Initialise();
             TestGame.Start(ModuleBase.Modules.MainMenu);
             InMenu(Keys.Left, Keys.Left, Keys.Enter, Keys.Down, Keys.Down, Keys.Right, Keys.Right, Keys.Down, Keys.Down, Keys.Enter);

@@ -2,6 +2,7 @@ using System.IO;
 using System.Reflection;
 using Melrivik.Helper;
 using Melrivik.Modules;
+using Melrivik.Objects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -47,6 +48,7 @@ namespace Melrivik.Tests
                 if (module is MainMenu && update == 1)
                 {
                     // Left from the first character wraps round to Quit
+                    TestGame.Field<MenuOptionList>(module, "_mainOptions").Cursor = 0;
                     TestGame.Press(Keys.Left);
                 }
                 else if (module is MainMenu && update % 20 == 0)
