@@ -46,6 +46,7 @@ namespace Melrivik.Helper
         public static string State { get; set; } = string.Empty;
         public static int WindowLeft { get; set; } = -1;
         public static int WindowTop { get; set; } = -1;
+        public static string LeaderboardAddress { get; set; } = "http://127.0.0.1:5080/";
 
         #endregion
 

@@ -15,8 +15,6 @@ namespace Melrivik.Modules
 
 		private const int WALK_SOUND_DELAY = 16;
 		private const int FALL_TIME = 120;
-		private const int POPUP_SETTLED_POSITION = 25;
-		private const int POPUP_HIDDEN_POSITION = -230;
 
 		#endregion
 
@@ -39,7 +37,6 @@ namespace Melrivik.Modules
 		private int _quitOption = -1;
 		private string _message = string.Empty;
 		private int _messageWobble;
-		private bool _mapKeyHeld;
 		private int _musicLevel = -1;
 
 		#endregion
@@ -85,9 +82,9 @@ namespace Melrivik.Modules
 
 			GameHelper.Input.RefreshState();
 
-			UpdatePopup();
+			result = UpdatePopup();
 
-			if (_freeze)
+			if (_freeze || result != ModuleAction.Continue)
 				return result;
 
 			switch (_state)
@@ -139,6 +136,7 @@ namespace Melrivik.Modules
 					break;
 			}
 
+			UpdateMessages();
 			UpdateHUD();
 			IsoEngine.Scene.Update();
 
@@ -341,68 +339,6 @@ namespace Melrivik.Modules
 				_playerLargeFrameIndex = 1;
 				_playerLargeBlinkCounter = GameHelper.GetRandomInt(0, 100);
 			}
-		}
-
-		#endregion
-
-		#region Popups
-
-		/// <summary>
-		/// Opens and closes the popups, slides them in and out, and stops play while one is up.
-		/// </summary>
-		private void UpdatePopup()
-		{
-			var mapKey = GameHelper.Input.IsKeyDown(Keys.M) || GameHelper.Input.IsKeyDown(Keys.Tab);
-
-			if (mapKey && !_mapKeyHeld && (_state == GameLoopState.Normal || _popup == PopupMode.Map))
-			{
-				if (_popup == PopupMode.None)
-					OpenPopup(PopupMode.Map);
-				else if (_popup == PopupMode.Map)
-					_popupSettled = false;
-			}
-
-			_mapKeyHeld = mapKey;
-
-			if (_popup == PopupMode.None)
-				return;
-
-			var target = _popupSettled ? POPUP_SETTLED_POSITION : POPUP_HIDDEN_POSITION;
-
-			if (_popupSpeed > 0)
-			{
-				// Sliding in
-				_popupPosition = Math.Min(POPUP_SETTLED_POSITION, _popupPosition + _popupSpeed);
-				_popupSpeed = _popupPosition == POPUP_SETTLED_POSITION ? 0 : Math.Max(4, _popupSpeed * 0.9f);
-			}
-			else if (!_popupSettled)
-			{
-				// Sliding out
-				_popupPosition -= 24;
-
-				if (_popupPosition <= POPUP_HIDDEN_POSITION)
-				{
-					_popup = PopupMode.None;
-					_freeze = false;
-				}
-			}
-
-			if (_popup == PopupMode.Map && target == POPUP_SETTLED_POSITION)
-			{
-				var room = MapManager.GetMiniMapRectangle(MapManager.CurrentRoom);
-				_mapMarkerPosition = new Vector2(room.Center.X - MapMarker.Width / 2, room.Center.Y - MapMarker.Height / 2);
-			}
-		}
-
-		private void OpenPopup(PopupMode popup)
-		{
-			_popup = popup;
-			_popupPosition = POPUP_HIDDEN_POSITION;
-			_popupSpeed = 30;
-			_popupSettled = true;
-			_popupBorderEffectCounter = -1;
-			_freeze = true;
-			_freezeAdvance = true;
 		}
 
 		#endregion

@@ -13,7 +13,7 @@ namespace Melrivik.Tests
         /// <summary>
         /// Starts a game as the Knight from the menu and runs the script once play has begun.
         /// </summary>
-        private static void Play(System.Func<GameLoop, int, bool> script, string startRoom = "001")
+        internal static void Play(System.Func<GameLoop, int, bool> script, string startRoom = "001", ModuleBase.Modules? untilModule = null)
         {
             Main.StartRoom = startRoom;
             TestGame.Start(ModuleBase.Modules.MainMenu);
@@ -23,10 +23,13 @@ namespace Melrivik.Tests
             {
                 TestGame.Run((game, module, update) =>
                 {
-                    if (module is MainMenu && update % 20 == 0)
+                    if (module is MainMenu && started == 0 && update % 20 == 0)
                         TestGame.Press(Keys.Enter);
 
-                    return module is GameLoop loop && TestGame.Field<GameLoopState>(loop, "_state") != GameLoopState.Generating && script(loop, started++);
+                    if (untilModule != null && started > 0 && module.GetType().Name == untilModule.ToString())
+                        return true;
+
+                    return module is GameLoop loop && (started > 0 || TestGame.Field<GameLoopState>(loop, "_state") != GameLoopState.Generating) && script(loop, started++);
                 });
             }
             finally
@@ -35,7 +38,7 @@ namespace Melrivik.Tests
             }
         }
 
-        private static GameObject Player(GameLoop loop) => TestGame.Field<GameObject>(loop, "_player");
+        internal static GameObject Player(GameLoop loop) => TestGame.Field<GameObject>(loop, "_player");
 
         [Fact]
         public void ANewGameStartsInRoom001InsideTheMainDoor()
