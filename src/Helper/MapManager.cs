@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Melrivik.Iso;
@@ -73,6 +74,10 @@ namespace Melrivik.Helper
             MapData = new Map();
             WorldEntities = new WorldEntityList();
 
+            // The objects of World.xml, and the rooms' own objects that can be carried
+            foreach (XmlNode node in XmlHelper.GetXmlResourceContent("World").SelectNodes("//Entity"))
+                WorldEntities.Add(new WorldEntity(node));
+
             foreach (var room in MapData.Rooms)
             {
                 foreach (var entity in room.Entities)
@@ -83,6 +88,19 @@ namespace Melrivik.Helper
                         WorldEntities.Add(new WorldEntity(entity) { Colour = entity.Colour, Animation = entity.Animation, CanSlideAround = entity.CanSlideAround });
                     }
                 }
+            }
+
+            // Each chest holds one of the chest objects, drawn by the seed
+            var chestObjects = WorldEntities.GetChestObjects();
+
+            foreach (var chest in WorldEntities.GetEmptyChests())
+            {
+                if (chestObjects.Count == 0)
+                    break;
+
+                var chestObject = chestObjects[Random.Next(chestObjects.Count)];
+                chest.SpawnObjectID = chestObject.ID;
+                chestObjects.Remove(chestObject);
             }
 
             SetCurrentRoom(Main.StartRoom);

@@ -22,7 +22,23 @@ namespace Melrivik.Helper
             GateLift,
             GateDrop,
             Slop,
-            Tick
+            Tick,
+            Pickup,
+            Drop,
+            ChestOpen,
+            Fire,
+            Ricochet,
+            EnemyAppear,
+            EnemyDie,
+            Hurt,
+            Die,
+            Lightning,
+            ReaperBreath,
+            DevilLaugh,
+            GhostWail,
+            FrankGroan,
+            Bell,
+            Fall
         }
 
         #region Variables

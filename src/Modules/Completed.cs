@@ -1,5 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Melrivik.Helper;
 
 namespace Melrivik.Modules
 {
@@ -8,14 +10,48 @@ namespace Melrivik.Modules
     /// </summary>
     public class Completed : ModuleBase
     {
+        private int _counter;
+        private string _time = string.Empty;
+        private int _rooms;
+
+        public override void Initialise()
+        {
+            var time = TimeSpan.FromMilliseconds(GameHelper.GameTimerMilliseconds);
+            _time = $"{(int)time.TotalHours:00}h {time.Minutes:00}m {time.Seconds:00}s";
+            _rooms = (int)(MapManager.MapData.Rooms.CountVisited() / (MapManager.MapData.RoomCount / 100f));
+
+            MusicManager.PlaySong(MusicManager.Music.Completed, true);
+
+            base.Initialise();
+        }
+
         public override ModuleAction Update(GameTime gameTime)
         {
-            throw new NotImplementedException("issue 6: completed");
+            var result = ModuleAction.Continue;
+
+            GameHelper.Input.RefreshState();
+            _counter++;
+
+            if (_counter > 600 || (_counter > 60 && (GameHelper.Input.CheckInput(InputType.Fire, false) || GameHelper.Input.CheckInput(InputType.Spacebar, false) || GameHelper.Input.CheckInput(InputType.Enter, false))))
+            {
+                TargetModule = Modules.SubmitScore;
+                result = ModuleAction.Goto;
+            }
+
+            return result;
         }
 
         public override void Draw(GameTime gameTime)
         {
-            throw new NotImplementedException("issue 6: completed");
+            GraphicsManager.SetRenderTarget(BackBuffer);
+            GraphicsManager.MainSpriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null);
+
+            GraphicsManager.DrawText(Font.Score, 240, 60, "Well Done!", GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(9 + (_counter / 6) % 7), 1);
+            GraphicsManager.DrawText(Font.Main, 240, 100, "You escaped from Melrivik's Mansion", GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(15));
+            GraphicsManager.DrawText(Font.Main, 240, 140, "Time Taken: " + _time, GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(7));
+            GraphicsManager.DrawText(Font.Main, 240, 156, "Rooms Visited: " + _rooms + "%", GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(7));
+
+            GraphicsManager.MainSpriteBatch.End();
         }
     }
 }

@@ -15,6 +15,7 @@ namespace Melrivik.Modules
 
 		private const int WALK_SOUND_DELAY = 16;
 		private const int FALL_TIME = 120;
+		private const int ENDING_TIME = 360;
 
 		#endregion
 
@@ -49,12 +50,12 @@ namespace Melrivik.Modules
 
 		#region Pocket details
 
-		private int[] _pocketOffsets = new int[2];
-		private int[] _pocketOffsetsShadow = new int[2];
+		private readonly int[] _pocketOffsets = { -24, -12, -18, -9, -12, -6, -6, -3, 0, 0 };
+		private readonly int[] _pocketOffsetsShadow = { -24, -12, -18, -9, -12, -6, -6, -3, 0, 0 };
 		private int _mainKeyFrameDir = 1;
-		private int _skeletonKeyLevel;
-		private int _lightningUsage;
-		private int _hourglassUsage;
+		private int _skeletonKeyLevel = 3;
+		private int _lightningUsage = USAGE_LEVEL * 3 - 1;
+		private int _hourglassUsage = USAGE_LEVEL * 3 - 1;
 		private readonly List<string> _bulletTypesAvailable = new List<string>();
 
 		#endregion
@@ -105,8 +106,22 @@ namespace Melrivik.Modules
 					UpdateTime(gameTime);
 					UpdatePlayer();
 					UpdateRoom();
+					UpdateObjects();
+					UpdateCombat();
 					CheckTrapDoor();
 					CheckDoors();
+					break;
+
+				case GameLoopState.AtTheEnd:
+					result = UpdateEnding();
+					break;
+
+				case GameLoopState.Dying:
+					UpdateDying();
+					break;
+
+				case GameLoopState.LivesGone:
+					result = UpdateLivesGone();
 					break;
 
 				case GameLoopState.ChangingRoom:
@@ -253,6 +268,12 @@ namespace Melrivik.Modules
 			if (door.Destination == string.Empty)
 				return;
 
+			if (door.GateType == GateType.Main)
+			{
+				StartEnding(door);
+				return;
+			}
+
 			LeaveRoom();
 			MapManager.SetCurrentRoom(door.Destination);
 			_destinationDoorIndex = door.DestinationIndex;
@@ -290,6 +311,7 @@ namespace Melrivik.Modules
 
 			LeaveRoom();
 			MapManager.SetCurrentRoom(_trapDoor.UserData["Destination"]);
+			_destinationDoorIndex = 0;
 			BuildRoom();
 			AddPlayer(landing.X, landing.Y, facing);
 
@@ -355,8 +377,9 @@ namespace Melrivik.Modules
 			_skeletonLargeSource = new Rectangle(144, 0, 48, 60);
 			_skeletonLargeDest = _playerLargeDest;
 			_healthLineSource = new Rectangle(0, 60, 48, 4);
-			_healthLineDest = new Rectangle(_hudRightPos + 10, 258, 48, 4);
-			_healthLineColour = 12;
+			_healthLineDest = new Rectangle(_hudRightPos + 10, 258, 48 * _health / MAX_HEALTH, 4);
+			_healthLineColour = _health > 60 ? 12 : _health > 30 ? 14 : 10;
+			_healthSkeletonColour = Color.White * (1f - _health / (float)MAX_HEALTH);
 		}
 
 		/// <summary>
@@ -365,11 +388,6 @@ namespace Melrivik.Modules
 		private EntityList SetupMirrorReflection()
 		{
 			return new EntityList();
-		}
-
-		private void DrawPocketUsage(int pocket, int level, int subLevel)
-		{
-			throw new NotImplementedException("issue 6: pockets");
 		}
 
 		#endregion

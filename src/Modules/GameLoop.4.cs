@@ -34,6 +34,7 @@ namespace Melrivik.Modules
 			var along = door.Offset - PLAYER_SIZE / 2;
 
 			BuildRoom();
+			_destinationDoorIndex = doorIndex;
 
 			switch (door.Position)
 			{
@@ -50,6 +51,10 @@ namespace Melrivik.Modules
 					AddPlayer(along, inside, EntityDirection.NorthEast);
 					break;
 			}
+
+			// The Grim Reaper follows through this door
+			_grimReaper.FollowDoorX = (int)_player.Body.X;
+			_grimReaper.FollowDoorY = (int)_player.Body.Y;
 
 			// A white gate stays open behind the player for a while
 			if (door.GateType == GateType.White)
@@ -71,6 +76,7 @@ namespace Melrivik.Modules
 			P2D.World.Clear();
 
 			_objects = new GameObjectList();
+			_enemies = new GameObjectList();
 			_proximityAnimations = new GameObjectList();
 			_gates = new GateList();
 			_trapDoor = null;
@@ -90,18 +96,13 @@ namespace Melrivik.Modules
 			}
 
 			// The room's fixed entities, then the world's objects that are in it now
-			foreach (var entity in room.Entities.Where(e => !MapManager.IsWorldEntity(e)))
+			foreach (var entity in room.Entities.Where(e => !MapManager.IsWorldEntity(e) && !IsSpawnPoint(e)))
 				AddObject(entity.ID, entity.EntityType, entity.Position, entity.Physics, false, entity.Colour, entity);
 
 			foreach (var worldEntity in MapManager.WorldEntities.Where(e => e.Room == room.ID))
-			{
-				var gameObject = AddObject(worldEntity.ID, worldEntity.EntityType, worldEntity.Position, MapEntityPhysics.Default, true, worldEntity.Colour, null);
-				gameObject.UserData["WORLD"] = worldEntity.ID;
-				gameObject.Collectable = true;
+				AddWorldObject(worldEntity);
 
-				if (worldEntity.Frame > -1)
-					gameObject.IsoObject.Anim.CurrentFrame = worldEntity.Frame;
-			}
+			_objectPresent = room.Entities.Select(e => Enum.TryParse<SpecialObject>(e.Tag, out var special) ? special : SpecialObject.NotSet).Where(s => s != SpecialObject.NotSet).ToList();
 
 			// A gate in each door
 			for (var i = 0; i < room.Doors.Count; i++)
@@ -115,6 +116,7 @@ namespace Melrivik.Modules
 			}
 
 			IsoEngine.SceneBackgroundColour = Color.Black;
+			PopulateRoom();
 		}
 
 		/// <summary>
@@ -156,6 +158,24 @@ namespace Melrivik.Modules
 
 			if (entity.Tag == "TrapDoor")
 				_trapDoor = gameObject;
+
+			return gameObject;
+		}
+
+		/// <summary>
+		/// Adds one of the world's objects to the room; fixed ones (chests) can't be carried.
+		/// </summary>
+		private GameObject AddWorldObject(WorldEntity worldEntity)
+		{
+			var gameObject = AddObject(worldEntity.ID, worldEntity.EntityType, worldEntity.Position, MapEntityPhysics.Default, !worldEntity.Fixed, worldEntity.Colour, null);
+			gameObject.UserData["WORLD"] = worldEntity.ID;
+			gameObject.Collectable = !worldEntity.Fixed;
+
+			if (worldEntity.Animation != string.Empty)
+				gameObject.IsoObject.SetAnimation(worldEntity.Animation);
+
+			if (worldEntity.Frame > -1)
+				gameObject.IsoObject.Anim.CurrentFrame = worldEntity.Frame;
 
 			return gameObject;
 		}
@@ -274,6 +294,8 @@ namespace Melrivik.Modules
 		/// </summary>
 		private void LeaveRoom()
 		{
+			RememberRoom();
+
 			foreach (var gameObject in _objects)
 			{
 				if (!gameObject.UserData.ContainsKey("WORLD"))

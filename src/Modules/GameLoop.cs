@@ -248,6 +248,7 @@ namespace Melrivik.Modules
 
 			// Floor 
 			_pockets = new PocketList();
+			_pocketOffsetIndex = _pocketOffsets.Length - 2;
 
 			// Reset the renderer
 			IsoEngine.OptimisedDraw = ConfigHelper.DrawOptimised;

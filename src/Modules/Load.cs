@@ -53,6 +53,7 @@ namespace Melrivik.Modules
             GameLoop.Shaft = GraphicsManager.LoadTexture("Graphics/HUD/Shaft");
             GameLoop.CrownStretchV = GraphicsManager.LoadTexture("Graphics/HUD/CrownStretchV");
             GameLoop.WitchHat = GraphicsManager.LoadTexture("Graphics/HUD/WitchHat");
+            GameLoop.PocketUsage = GraphicsManager.LoadTexture("Graphics/HUD/PocketUsage");
 
             // The saved state, and from now on the settings are saved at the end
             GameHelper.LoadState(ConfigHelper.State);
