@@ -69,15 +69,33 @@ namespace Melrivik.Tests
             _updates = 0;
             _done = false;
 
-            while (!_done)
+            try
             {
-                game.RunOneFrame();
-                Assert.True(_updates < maxUpdates, "The script ran out of updates in " + CurrentModule(game).GetType().Name);
+                while (!_done)
+                {
+                    game.RunOneFrame();
+                    Assert.True(_updates < maxUpdates, "The script ran out of updates in " + CurrentModule(game).GetType().Name);
+                }
             }
+            catch
+            {
+                // A failure half way through a draw leaves the sprite batch begun; end it for the next test
+                try
+                {
+                    Melrivik.Helper.GraphicsManager.MainSpriteBatch.End();
+                }
+                catch (InvalidOperationException)
+                {
+                }
 
-            _keyboard.Clear();
-            _releases.Clear();
-            _typed.Clear();
+                throw;
+            }
+            finally
+            {
+                _keyboard.Clear();
+                _releases.Clear();
+                _typed.Clear();
+            }
         }
 
         public static ModuleBase CurrentModule(Main game)
@@ -91,6 +109,22 @@ namespace Melrivik.Tests
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>
+        /// Calls a private method of the game's own objects.
+        /// </summary>
+        public static object Call(object owner, string name, params object[] arguments)
+        {
+            return owner.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, arguments);
+        }
+
+        /// <summary>
+        /// Sets a private field of the game's own objects.
+        /// </summary>
+        public static void Set(object owner, string name, object value)
+        {
+            owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, value);
         }
 
         /// <summary>
