@@ -43,32 +43,39 @@ namespace Melrivik.Tests
         [Fact]
         public void ABulletKillsAnEnemyOfEachMovementItHits()
         {
+            var movements = (Movement.MovementType[])System.Enum.GetValues(typeof(Movement.MovementType));
             var killed = "";
+            var next = 0;
+            var waited = 0;
 
-            foreach (Movement.MovementType movement in System.Enum.GetValues(typeof(Movement.MovementType)))
+            MansionTests.Play((loop, update) =>
             {
-                MansionTests.Play((loop, update) =>
+                if (update == 0)
+                    MansionTests.Calm(loop);
+
+                if (Enemies(loop).Count == 0 && update > 0 && next > 0)
+                    killed += movements[next - 1] + " ";
+
+                if (Enemies(loop).Count == 0 || waited++ > 100)
                 {
-                    if (update == 0)
-                    {
-                        // An enemy right in front of the player (facing north east, from the main door)
-                        foreach (var enemy in Enemies(loop).ToList())
-                            TestGame.Call(loop, "KillEnemy", enemy);
-
-                        TestGame.Call(loop, "AddEnemy", "Spider", movement, 36, 22, EntityDirection.SouthEast, 2, 0);
-                        Enemies(loop)[0].MovementHandler = new Movement(movement, 1000);
-                        TestGame.Press(Keys.Space);
-                    }
-
-                    if (Enemies(loop).Count == 0)
-                    {
-                        killed += movement + " ";
+                    if (next == movements.Length)
                         return true;
-                    }
 
-                    return update == 120;
-                });
-            }
+                    foreach (var enemy in Enemies(loop).ToList())
+                        TestGame.Call(loop, "KillEnemy", enemy);
+
+                    // An enemy right in front of the player (facing north east, from the main door), held still
+                    TestGame.Call(loop, "AddEnemy", "Spider", movements[next], 36, 22, EntityDirection.SouthEast, 2, 0);
+                    Enemies(loop)[0].MovementHandler = new Movement(movements[next++], 1000);
+                    Enemies(loop)[0].Body.X = 36;
+                    Enemies(loop)[0].Body.Y = 22;
+                    TestGame.Set(loop, "_bulletDelay", 0);
+                    TestGame.Press(Keys.Space);
+                    waited = 0;
+                }
+
+                return false;
+            });
 
             Assert.Equal("Standard Blaze Bug Bat Clagmyre Slug Crabber Cherub ", killed);
         }

@@ -29,6 +29,10 @@ namespace Melrivik.Tests
                     if (untilModule != null && started > 0 && module.GetType().Name == untilModule.ToString())
                         return true;
 
+                    // The screen tears open in a moment
+                    if (module is GameLoop opening && started == 0 && TestGame.Field<GameLoopState>(opening, "_state") == GameLoopState.Generating)
+                        TestGame.Set(opening, "_stateCounter", System.Math.Min(TestGame.Field<int>(opening, "_stateCounter"), 122));
+
                     return module is GameLoop loop && (started > 0 || TestGame.Field<GameLoopState>(loop, "_state") != GameLoopState.Generating) && script(loop, started++);
                 });
             }
@@ -39,6 +43,25 @@ namespace Melrivik.Tests
         }
 
         internal static GameObject Player(GameLoop loop) => TestGame.Field<GameObject>(loop, "_player");
+
+        /// <summary>
+        /// Clears the room of its enemies and actors, so that nothing hurts or pushes the player.
+        /// </summary>
+        internal static void Calm(GameLoop loop)
+        {
+            foreach (var enemy in TestGame.Field<GameObjectList>(loop, "_enemies").ToList())
+                TestGame.Call(loop, "KillEnemy", enemy);
+
+            foreach (var name in new[] { "_devil", "_ghost", "_frankenstein", "_quasimodo" })
+            {
+                var actor = TestGame.Field<Actor>(loop, name);
+
+                if (actor.GameObject != null)
+                    TestGame.Call(loop, "RemoveObject", actor.GameObject);
+
+                actor.GameObject = null;
+            }
+        }
 
         [Fact]
         public void ANewGameStartsInRoom001InsideTheMainDoor()

@@ -117,6 +117,9 @@ namespace Melrivik.Tests
                 var gates = TestGame.Field<GateList>(loop, "_gates");
                 var redGate = gates[2];
 
+                if (update == 0)
+                    MansionTests.Calm(loop);
+
                 if (redGate.Status == GateStatus.Closed)
                     PushNorthWest(loop);
 
@@ -126,8 +129,9 @@ namespace Melrivik.Tests
                     log += $"{redGate.Status}:{TestGame.Field<string>(loop, "_message")}/";
                     Carry(loop, "GreenKey", "SkeletonKey");
                 }
-                else if (update == 120)
+                else if (update > 40 && (TestGame.Field<int>(loop, "_skeletonKeyLevel") < 3 || update == 600))
                 {
+                    // The level is spent as the pocket draws it
                     log += $"{redGate.Status}:{TestGame.Field<int>(loop, "_skeletonKeyLevel")}/";
                     return true;
                 }
@@ -146,7 +150,10 @@ namespace Melrivik.Tests
             MansionTests.Play((loop, update) =>
             {
                 if (update == 0)
+                {
+                    MansionTests.Calm(loop);
                     Carry(loop, "RedKey");
+                }
 
                 status = TestGame.Field<GateList>(loop, "_gates")[2].Status;
                 return update == 40;
@@ -165,7 +172,10 @@ namespace Melrivik.Tests
                 var mainGate = TestGame.Field<GateList>(loop, "_gates")[0];
 
                 if (update == 0)
+                {
+                    MansionTests.Calm(loop);
                     Carry(loop, "MainKey1", "MainKey2", "MainKey3");
+                }
 
                 if (update == 40)
                 {
