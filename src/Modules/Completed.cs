@@ -10,7 +10,16 @@ namespace Melrivik.Modules
     /// </summary>
     public class Completed : ModuleBase
     {
-        private int _counter;
+        protected int Counter { get; private set; }
+
+        protected virtual string Title => "Well Done!";
+
+        protected virtual string Line => "You escaped from Melrivik's Mansion";
+
+        protected virtual MusicManager.Music Song => MusicManager.Music.Completed;
+
+        protected virtual Color TitleColour => GraphicsManager.GetColour(9 + (Counter / 6) % 7);
+
         private string _time = string.Empty;
         private int _rooms;
 
@@ -20,19 +29,22 @@ namespace Melrivik.Modules
             _time = $"{(int)time.TotalHours:00}h {time.Minutes:00}m {time.Seconds:00}s";
             _rooms = (int)(MapManager.MapData.Rooms.CountVisited() / (MapManager.MapData.RoomCount / 100f));
 
-            MusicManager.PlaySong(MusicManager.Music.Completed, true);
+            MusicManager.PlaySong(Song, false);
 
             base.Initialise();
         }
 
+        /// <summary>
+        /// Fire, Space or Enter (after a moment), or a time-out, go on to the leader board.
+        /// </summary>
         public override ModuleAction Update(GameTime gameTime)
         {
             var result = ModuleAction.Continue;
 
             GameHelper.Input.RefreshState();
-            _counter++;
+            Counter++;
 
-            if (_counter > 600 || (_counter > 60 && (GameHelper.Input.CheckInput(InputType.Fire, false) || GameHelper.Input.CheckInput(InputType.Spacebar, false) || GameHelper.Input.CheckInput(InputType.Enter, false))))
+            if (Counter > 500 || (Counter > 60 && (GameHelper.Input.CheckInput(InputType.Fire, false) || GameHelper.Input.CheckInput(InputType.Spacebar, false) || GameHelper.Input.CheckInput(InputType.Enter, false))))
             {
                 TargetModule = Modules.SubmitScore;
                 result = ModuleAction.Goto;
@@ -46,8 +58,8 @@ namespace Melrivik.Modules
             GraphicsManager.SetRenderTarget(BackBuffer);
             GraphicsManager.MainSpriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null);
 
-            GraphicsManager.DrawText(Font.Score, 240, 60, "Well Done!", GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(9 + (_counter / 6) % 7), 1);
-            GraphicsManager.DrawText(Font.Main, 240, 100, "You escaped from Melrivik's Mansion", GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(15));
+            GraphicsManager.DrawText(Font.Score, 240, 60, Title, GraphicsManager.Alignment.Centre, TitleColour, 1);
+            GraphicsManager.DrawText(Font.Main, 240, 100, Line, GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(15));
             GraphicsManager.DrawText(Font.Main, 240, 140, "Time Taken: " + _time, GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(7));
             GraphicsManager.DrawText(Font.Main, 240, 156, "Rooms Visited: " + _rooms + "%", GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(7));
 
