@@ -31,6 +31,25 @@ namespace Melrivik.Tests
         }
 
         [Fact]
+        public void EveryRoomOfEveryLevelCanBeReachedFromTheStartRoom()
+        {
+            var reached = new System.Collections.Generic.HashSet<string> { Main.StartRoom };
+            var waiting = new System.Collections.Generic.Queue<string>(reached);
+
+            while (waiting.Count > 0)
+            {
+                foreach (var door in _map.Rooms.GetByID(waiting.Dequeue()).Doors)
+                {
+                    if (reached.Add(door.Destination))
+                        waiting.Enqueue(door.Destination);
+                }
+            }
+
+            Assert.All(_map.Rooms, room => Assert.Contains(room.ID, reached));
+            Assert.Equal(5, _map.Rooms.Where(room => room.Level <= 4).Select(room => room.Level).Distinct().Count());
+        }
+
+        [Fact]
         public void EveryEntityTypeTheRoomsNameIsDefined()
         {
             var definitions = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Content", "Entities"), "*.xml")
@@ -38,8 +57,10 @@ namespace Melrivik.Tests
                 .ToList();
             var manager = new EntityManager(definitions);
 
-            foreach (var entity in _map.Rooms.SelectMany(room => room.Entities))
-                Assert.True(manager.EntityDefinitionList.ContainsKey(entity.EntityType), entity.EntityType);
+            var worldTypes = XmlHelper.GetXmlResourceContent("World").SelectNodes("//Entity/@Type").Cast<System.Xml.XmlNode>().Select(node => node.Value);
+
+            foreach (var type in _map.Rooms.SelectMany(room => room.Entities).Select(entity => entity.EntityType).Concat(worldTypes))
+                Assert.True(manager.EntityDefinitionList.ContainsKey(type), type);
         }
 
         [Fact]
