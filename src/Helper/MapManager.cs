@@ -148,27 +148,18 @@ namespace Melrivik.Helper
 
             graphics.SetRenderTarget(_miniMap);
             graphics.Clear(Color.Transparent);
+            GraphicsManager.MainSpriteBatch.Begin();
 
-            using (var batch = new SpriteBatch(graphics))
+            foreach (var room in MapData.Rooms)
             {
-                var pixel = new Texture2D(graphics, 1, 1);
-                pixel.SetData(new[] { Color.White });
-
-                batch.Begin();
-
-                foreach (var room in MapData.Rooms)
+                if (room.Level == CurrentRoom.Level && room.Visited)
                 {
-                    if (room.Level == CurrentRoom.Level && room.Visited)
-                    {
-                        var colour = (int)room.Theme + (room == CurrentRoom ? 8 : 0);
-                        batch.Draw(pixel, GetMiniMapRectangle(room), GraphicsManager.GetColour(colour == 0 ? 7 : colour));
-                    }
+                    var colour = (int)room.Theme + (room == CurrentRoom ? 8 : 0);
+                    GraphicsManager.DrawRectangle(GetMiniMapRectangle(room), GraphicsManager.GetColour(colour == 0 ? 7 : colour));
                 }
-
-                batch.End();
-                pixel.Dispose();
             }
 
+            GraphicsManager.MainSpriteBatch.End();
             graphics.SetRenderTarget(null);
         }
 

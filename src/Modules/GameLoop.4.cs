@@ -29,9 +29,7 @@ namespace Melrivik.Modules
 		{
 			var room = MapManager.CurrentRoom;
 			var door = room.Doors[doorIndex];
-			var size = room.Size;
-			var inside = GATE_DEPTH + 2;
-			var along = door.Offset - PLAYER_SIZE / 2;
+			var spot = GetDoorSpot(room, door);
 
 			BuildRoom();
 			_destinationDoorIndex = doorIndex;
@@ -39,16 +37,16 @@ namespace Melrivik.Modules
 			switch (door.Position)
 			{
 				case "NW":
-					AddPlayer(size.SizeX - PLAYER_SIZE - inside, along, EntityDirection.SouthEast);
+					AddPlayer(spot.X, spot.Y, EntityDirection.SouthEast);
 					break;
 				case "NE":
-					AddPlayer(along, size.SizeY - PLAYER_SIZE - inside, EntityDirection.SouthWest);
+					AddPlayer(spot.X, spot.Y, EntityDirection.SouthWest);
 					break;
 				case "SE":
-					AddPlayer(inside, along, EntityDirection.NorthWest);
+					AddPlayer(spot.X, spot.Y, EntityDirection.NorthWest);
 					break;
 				default:
-					AddPlayer(along, inside, EntityDirection.NorthEast);
+					AddPlayer(spot.X, spot.Y, EntityDirection.NorthEast);
 					break;
 			}
 
@@ -59,6 +57,23 @@ namespace Melrivik.Modules
 			// A white gate stays open behind the player for a while
 			if (door.GateType == GateType.White)
 				_gates[doorIndex].Open(true);
+		}
+
+		/// <summary>
+		/// The place just inside a door, where one comes in through it.
+		/// </summary>
+		private static Point GetDoorSpot(MapRoom room, MapDoor door)
+		{
+			var inside = GATE_DEPTH + 2;
+			var along = door.Offset - PLAYER_SIZE / 2;
+
+			switch (door.Position)
+			{
+				case "NW": return new Point(room.Size.SizeX - PLAYER_SIZE - inside, along);
+				case "NE": return new Point(along, room.Size.SizeY - PLAYER_SIZE - inside);
+				case "SE": return new Point(inside, along);
+				default: return new Point(along, inside);
+			}
 		}
 
 		/// <summary>

@@ -565,10 +565,7 @@ namespace Melrivik.Modules
 		private Point GetFarthestDoor()
 		{
 			var room = MapManager.CurrentRoom;
-			var spots = room.Doors.Select(door => door.Position == "NW" ? new Point(room.Size.SizeX - 12, door.Offset - 3)
-				: door.Position == "NE" ? new Point(door.Offset - 3, room.Size.SizeY - 12)
-				: door.Position == "SE" ? new Point(6, door.Offset - 3)
-				: new Point(door.Offset - 3, 6));
+			var spots = room.Doors.Select(door => GetDoorSpot(room, door));
 
 			return spots.OrderByDescending(spot => P2D.World.GetDistanceBetweenPoints(spot.X, spot.Y, _player.Body.X, _player.Body.Y)).First();
 		}

@@ -80,7 +80,7 @@ namespace Melrivik.Modules
 
             _mainOptions.Add("Options", new List<int>(), "OPTIONS", false);
             _mainOptions.Add("Quit", new List<int>(), "QUIT", false);
-            _mainOptions.Cursor = Array.IndexOf(_characters, GameVariation.PlayerCharacter) < 0 ? 0 : Array.IndexOf(_characters, GameVariation.PlayerCharacter);
+            _mainOptions.Cursor = Math.Max(0, Array.IndexOf(_characters, GameVariation.PlayerCharacter));
 
             _settingOptions = new MenuOptionList("Options", new Vector2(120, 52));
             _settingOptions.Add("Sound Volume", new List<int>(), "SOUND", false);
