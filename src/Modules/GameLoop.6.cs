@@ -157,7 +157,10 @@ namespace Melrivik.Modules
 			foreach (var pocket in _pockets)
 			{
 				pocket.Flash(_pocketFlashLookup.TryGetValue(pocket.EntityType, out var target) && _objectPresent.Contains(target));
-				pocket.Blinking = (pocket.EntityType == "Lightning" || pocket.EntityType == "Hourglass") && _enemies.Count > 0;
+				var inUse = (pocket.EntityType == "Lightning" || pocket.EntityType == "Hourglass") && _enemies.Count > 0;
+
+				if (pocket.Blinking != inUse)
+					pocket.Blinking = inUse;
 			}
 
 			// The lightning and the hourglass wear out while they are used

@@ -202,6 +202,28 @@ namespace Melrivik.Tests
         }
 
         [Fact]
+        public void PocketsFlashWhileTheRoomHoldsTheirTargetAndBlinkWhileInUse()
+        {
+            var flashed = false;
+            var shown = "";
+
+            MansionTests.Play((loop, update) =>
+            {
+                if (update == 0)
+                    Carry(loop, "HolyWater", "Hourglass");
+
+                // The devil haunts this cavern and its enemies are about
+                flashed |= Pockets(loop)[0].Flashing;
+                shown += Pockets(loop)[1].IsVisible() ? "" : "-";
+                shown += Pockets(loop)[1].IsVisible() && shown.EndsWith("-") ? "+" : "";
+                return update == 60;
+            }, "202");
+
+            Assert.True(flashed);
+            Assert.Contains("-+", shown);
+        }
+
+        [Fact]
         public void EachChestHoldsADifferentChestObjectDrawnByTheSeed()
         {
             TestGame.Start(ModuleBase.Modules.MainMenu);
