@@ -145,12 +145,8 @@ namespace Melrivik.Tests
                 if (update == 0)
                 {
                     counts += Enemies(loop).Count + "/";
-                    TestGame.Call(loop, "LeaveRoom");
-                    MapManager.SetCurrentRoom("002");
-                    TestGame.Call(loop, "ProcessDoorHit", 0);
-                    TestGame.Call(loop, "LeaveRoom");
-                    MapManager.SetCurrentRoom("001");
-                    TestGame.Call(loop, "ProcessDoorHit", 1);
+                    MansionTests.ChangeRoom(loop, "002", 0);
+                    MansionTests.ChangeRoom(loop, "001", 1);
                     counts += Enemies(loop).Count + "/" + Enemies(loop).Count(e => e.MovementHandler.SpawnCountdown == 0);
                     return true;
                 }
@@ -176,9 +172,7 @@ namespace Melrivik.Tests
                 if (update == 2)
                 {
                     log += reaper.State + "/";
-                    TestGame.Call(loop, "LeaveRoom");
-                    MapManager.SetCurrentRoom("002");
-                    TestGame.Call(loop, "ProcessDoorHit", 0);
+                    MansionTests.ChangeRoom(loop, "002", 0);
                     log += reaper.State + "/";
                 }
 

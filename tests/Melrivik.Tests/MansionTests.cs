@@ -45,6 +45,16 @@ namespace Melrivik.Tests
         internal static GameObject Player(GameLoop loop) => TestGame.Field<GameObject>(loop, "_player");
 
         /// <summary>
+        /// Leaves the room as the game does when the player walks through a door, coming in at the destination's door.
+        /// </summary>
+        internal static void ChangeRoom(GameLoop loop, string room, int doorIndex)
+        {
+            TestGame.Call(loop, "LeaveRoom");
+            MapManager.SetCurrentRoom(room);
+            TestGame.Call(loop, "ProcessDoorHit", doorIndex);
+        }
+
+        /// <summary>
         /// Clears the room of its enemies and actors, so that nothing hurts or pushes the player.
         /// </summary>
         internal static void Calm(GameLoop loop)

@@ -87,12 +87,8 @@ namespace Melrivik.Tests
                     coin.Body.X = 50;
                     coin.Body.Y = 50;
                     coin.RefreshIso();
-                    TestGame.Call(loop, "LeaveRoom");
-                    MapManager.SetCurrentRoom("002");
-                    TestGame.Call(loop, "ProcessDoorHit", 0);
-                    TestGame.Call(loop, "LeaveRoom");
-                    MapManager.SetCurrentRoom("001");
-                    TestGame.Call(loop, "ProcessDoorHit", 1);
+                    MansionTests.ChangeRoom(loop, "002", 0);
+                    MansionTests.ChangeRoom(loop, "001", 1);
                 }
                 else if (update == 5)
                 {
