@@ -115,12 +115,12 @@ namespace Melrivik.Helper
         }
 
         /// <summary>
-        /// Moves to a room, marks it visited and redraws the map.
+        /// Moves to a room, marks it visited (a room outside the five levels never counts) and redraws the map.
         /// </summary>
         public static void SetCurrentRoom(string roomID)
         {
             CurrentRoom = MapData.Rooms.GetByID(roomID) ?? throw new GameException("Room '" + roomID + "' not found");
-            CurrentRoom.Visited = true;
+            CurrentRoom.Visited |= CurrentRoom.Level >= 0 && CurrentRoom.Level <= 4;
             RefreshMiniMap();
         }
 

@@ -25,12 +25,6 @@ namespace Melrivik.Helper
 
         #endregion
 
-        #region Properties
-
-        public bool IsPlaying => _instance != null;
-
-        #endregion
-
         #region Public Methods
 
         public void Start()

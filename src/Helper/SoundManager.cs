@@ -37,8 +37,7 @@ namespace Melrivik.Helper
             DevilLaugh,
             GhostWail,
             FrankGroan,
-            Bell,
-            Fall
+            Bell
         }
 
         #region Variables

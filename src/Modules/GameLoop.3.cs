@@ -108,6 +108,10 @@ namespace Melrivik.Modules
 					UpdateRoom();
 					UpdateObjects();
 					UpdateCombat();
+
+					if (_state == GameLoopState.Dying)
+						break;
+
 					CheckTrapDoor();
 					CheckDoors();
 					break;

@@ -280,6 +280,10 @@ namespace Melrivik.Modules
 
 			gate.AlwaysOpen = door.AlwaysOpen;
 			_gates.Add(gate);
+
+			// Enemies and objects stay out of the doorway, open or not; the player passes
+			P2D.World.AddEntity(new P2DEntity("DOORBLOCKER" + doorIndex, gate.Position.X, gate.Position.Y, gate.Size.Width, gate.Size.Height) { CollisionCategory = "DOOROBJECTBLOCKER" });
+			P2D.World.AddCollisionExclusion("DOOROBJECTBLOCKER", "PLAYER");
 		}
 
 		/// <summary>

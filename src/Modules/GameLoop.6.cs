@@ -47,14 +47,14 @@ namespace Melrivik.Modules
 
 		/// <summary>
 		/// Collect: a chest the player touches opens; otherwise the pockets turn, what was in the last one drops where
-		/// the player stands and the object the player touches goes into the first.
+		/// the player stands and the object the player touches (never an opened chest) goes into the first.
 		/// </summary>
 		private void Collect()
 		{
 			var body = _player.Body;
 			var touching = P2D.World.GetBlockingEntities("PLAYER", (int)body.X - 2, (int)body.Y - 2, body.SizeX + 4, body.SizeY + 4)
 				.Select(e => _objects.GetByID(e.ID))
-				.FirstOrDefault(o => o != null && o.UserData.ContainsKey("WORLD") && !o.UserData.ContainsKey("DROPPED"));
+				.FirstOrDefault(o => o != null && o.UserData.ContainsKey("WORLD") && !o.UserData.ContainsKey("DROPPED") && o.IsoObject.Anim.ID != "OPEN");
 
 			if (touching != null && !touching.Collectable)
 			{

@@ -147,6 +147,9 @@ namespace Melrivik.Modules
 				TargetY = GameHelper.GetRandomInt(16, MapManager.CurrentRoom.Size.SizeY - 16)
 			};
 
+			// A blaze circles a centre that puts it at the free spot it starts from
+			movement.OrbitCentreX -= (float)Math.Sin(movement.OrbitAngle) * movement.OrbitRadius;
+			movement.OrbitCentreY -= (float)Math.Cos(movement.OrbitAngle) * movement.OrbitRadius;
 			enemy.MovementHandler = movement;
 			movement.Initialise(enemy, IsMovementSlowed());
 			P2D.World.AddEntity(enemy.Body);
@@ -308,6 +311,10 @@ namespace Melrivik.Modules
 
 			foreach (var enemy in _enemies.ToList())
 			{
+				// An enemy waits to appear until nothing stands where it will
+				if (enemy.MovementHandler.SpawnCountdown == 1 && P2D.World.IsAreaBlocked((int)enemy.Body.X, (int)enemy.Body.Y, enemy.Body.SizeX, enemy.Body.SizeY))
+					continue;
+
 				enemy.MovementHandler.Update(enemy, slowed);
 				enemy.RefreshIso();
 
@@ -330,7 +337,7 @@ namespace Melrivik.Modules
 				_flashEffectCounter = 8;
 				_flashEffectR = _flashEffectG = _flashEffectB = 1f;
 				_flashEffectKeepGrey = false;
-				_flashEffectRandom = false;
+				_flashEffectRandom = true;
 				SoundManager.PlaySound(SoundManager.SFX.Lightning);
 			}
 		}

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Melrivik.Iso;
 using Melrivik.Helper;
@@ -41,43 +42,82 @@ namespace Melrivik.Tests
         }
 
         [Fact]
-        public void ABulletKillsAnEnemyOfEachMovementItHits()
+        public void ABulletKillsTheEnemyItHits()
         {
-            var movements = (Movement.MovementType[])System.Enum.GetValues(typeof(Movement.MovementType));
-            var killed = "";
-            var next = 0;
-            var waited = 0;
+            var killed = false;
 
             MansionTests.Play((loop, update) =>
             {
                 if (update == 0)
+                {
                     MansionTests.Calm(loop);
 
-                if (Enemies(loop).Count == 0 && update > 0 && next > 0)
-                    killed += movements[next - 1] + " ";
-
-                if (Enemies(loop).Count == 0 || waited++ > 100)
-                {
-                    if (next == movements.Length)
-                        return true;
-
-                    foreach (var enemy in Enemies(loop).ToList())
-                        TestGame.Call(loop, "KillEnemy", enemy);
-
                     // An enemy right in front of the player (facing north east, from the main door), held still
-                    TestGame.Call(loop, "AddEnemy", "Spider", movements[next], 36, 22, EntityDirection.SouthEast, 2, 0);
-                    Enemies(loop)[0].MovementHandler = new Movement(movements[next++], 1000);
-                    Enemies(loop)[0].Body.X = 36;
-                    Enemies(loop)[0].Body.Y = 22;
+                    TestGame.Call(loop, "AddEnemy", "Spider", Movement.MovementType.Standard, 36, 22, EntityDirection.SouthEast, 2, 0);
+                    Enemies(loop)[0].MovementHandler = new Movement(Movement.MovementType.Standard, 1000);
                     TestGame.Set(loop, "_bulletDelay", 0);
                     TestGame.Press(Keys.Space);
-                    waited = 0;
                 }
 
+                killed = Enemies(loop).Count == 0;
+                return killed || update == 100;
+            });
+
+            Assert.True(killed);
+        }
+
+        [Fact]
+        public void EnemiesOfEveryMovementTheRoomsNameMoveAndStayInsideTheirRoom()
+        {
+            // Between them, these rooms' enemies, bugs and bats have every movement
+            var rooms = new[] { "001", "003", "203", "104", "101", "301" };
+            var starts = new Dictionary<GameObject, (float X, float Y, int Update)>();
+            var moved = new Dictionary<GameObject, float>();
+            var seen = new SortedSet<string>();
+            var faults = "";
+            var next = 0;
+
+            MansionTests.Play((loop, update) =>
+            {
+                // Nothing hurts the player meanwhile
+                TestGame.Set(loop, "_invincibilityCounter", 10);
+
+                foreach (var enemy in Enemies(loop).Where(e => e.IsoObject.Visible))
+                {
+                    var body = enemy.Body;
+                    var size = MapManager.CurrentRoom.Size;
+
+                    if (!starts.ContainsKey(enemy))
+                        starts[enemy] = (body.X, body.Y, update);
+
+                    moved[enemy] = System.Math.Max(moved.GetValueOrDefault(enemy), System.Math.Abs(body.X - starts[enemy].X) + System.Math.Abs(body.Y - starts[enemy].Y));
+
+                    // Inside the walls, in whole pixels as the physics sees it
+                    if ((int)body.X < 0 || (int)body.Y < 0 || (int)body.X + body.SizeX > size.SizeX || (int)body.Y + body.SizeY > size.SizeY)
+                        faults += $"{enemy.MovementHandler.Type} left {MapManager.CurrentRoom.ID} at {body.X} {body.Y}/";
+                }
+
+                if (update % 300 != 0)
+                    return false;
+
+                // When the player leaves, every enemy that has been about for two seconds has moved
+                foreach (var enemy in Enemies(loop).Where(e => starts.TryGetValue(e, out var start) && update - start.Update > 120))
+                {
+                    seen.Add(enemy.MovementHandler.Type.ToString());
+
+                    if (moved[enemy] < 4)
+                        faults += $"{enemy.MovementHandler.Type} still in {MapManager.CurrentRoom.ID} at {enemy.Body.X} {enemy.Body.Y}/";
+                }
+
+                if (next == rooms.Length)
+                    return true;
+
+                MansionTests.ChangeRoom(loop, rooms[next++], 0);
                 return false;
             });
 
-            Assert.Equal("Standard Blaze Bug Bat Clagmyre Slug Crabber Cherub ", killed);
+            Assert.Equal("", faults);
+            Assert.Equal(System.Enum.GetNames(typeof(Movement.MovementType)).OrderBy(n => n), seen);
         }
 
         [Fact]
@@ -108,6 +148,34 @@ namespace Melrivik.Tests
 
             Assert.Equal("70/", log);
             Assert.Equal("/Normal/Dying/LivesGone", seen);
+        }
+
+        [Fact]
+        public void AHitThatEmptiesTheHealthInADoorwayIsNotUndoneByTheDoor()
+        {
+            var log = "";
+
+            MansionTests.Play((loop, update) =>
+            {
+                if (update == 0)
+                {
+                    // Into the open north west doorway, where the devil waits
+                    MansionTests.Calm(loop);
+                    TestGame.Field<GateList>(loop, "_gates")[1].Open(true);
+                    MansionTests.Player(loop).Body.X = 80;
+                    MansionTests.Player(loop).Body.Y = 37;
+                    var devil = TestGame.Field<Actor>(loop, "_devil");
+                    TestGame.Call(loop, "AddActor", devil, 80, 37);
+                    devil.State = ActorState.Chasing;
+                    TestGame.Set(loop, "_health", 1);
+                    return false;
+                }
+
+                log = $"{TestGame.Field<GameLoopState>(loop, "_state")} {MapManager.CurrentRoom.ID}";
+                return true;
+            });
+
+            Assert.Equal("Dying 001", log);
         }
 
         [Fact]

@@ -72,6 +72,40 @@ namespace Melrivik.Tests
         }
 
         [Fact]
+        public void CollectOpensAChestAndThenTakesItsObjectFromBesideIt()
+        {
+            var chestObject = "";
+            var log = "";
+
+            MansionTests.Play((loop, update) =>
+            {
+                if (update == 0)
+                {
+                    // North of the chest, close enough to touch both it and the object it drops to its west
+                    MansionTests.Calm(loop);
+                    chestObject = MapManager.WorldEntities.GetByID("Chest1").SpawnObjectID;
+                    MansionTests.Player(loop).Body.X = 46;
+                    MansionTests.Player(loop).Body.Y = 50;
+                    TestGame.Type(Keys.Z);
+                }
+                else if (update == 20)
+                {
+                    log += MapManager.WorldEntities.GetByID(chestObject).Room + "/";
+                    TestGame.Type(Keys.Z);
+                }
+                else if (update == 40)
+                {
+                    log += Pockets(loop)[0].ID;
+                    return true;
+                }
+
+                return false;
+            }, "002");
+
+            Assert.Equal("002/" + chestObject, log);
+        }
+
+        [Fact]
         public void ObjectsStayWhereTheyWereLeftAfterLeavingTheRoom()
         {
             var found = false;
@@ -194,7 +228,9 @@ namespace Melrivik.Tests
                 return false;
             }, untilModule: ModuleBase.Modules.Completed);
 
-            Assert.Equal("Closed/Open/AtTheEnd/", log);
+            // One room of the mansion's 18 was visited: the room outside doesn't count
+            log += TestGame.Field<int>(TestGame.CurrentModule(TestGame.Game), "_rooms");
+            Assert.Equal("Closed/Open/AtTheEnd/5", log);
         }
 
         [Fact]
