@@ -123,6 +123,8 @@ namespace Melrivik.Modules
 			for (var i = 0; i < room.Doors.Count; i++)
 				AddGate(room, i);
 
+			P2D.World.AddCollisionExclusion("DOOROBJECTBLOCKER", "PLAYER");
+
 			// Each level has its music
 			if (room.Level != _musicLevel)
 			{
@@ -281,9 +283,8 @@ namespace Melrivik.Modules
 			gate.AlwaysOpen = door.AlwaysOpen;
 			_gates.Add(gate);
 
-			// Enemies and objects stay out of the doorway, open or not; the player passes
+			// Enemies and objects stay out of the doorway, open or not; the player passes (BuildRoom excludes the player)
 			P2D.World.AddEntity(new P2DEntity("DOORBLOCKER" + doorIndex, gate.Position.X, gate.Position.Y, gate.Size.Width, gate.Size.Height) { CollisionCategory = "DOOROBJECTBLOCKER" });
-			P2D.World.AddCollisionExclusion("DOOROBJECTBLOCKER", "PLAYER");
 		}
 
 		/// <summary>
