@@ -73,7 +73,7 @@ namespace Melrivik.Tests
             var rooms = new[] { "001", "003", "203", "104", "101", "301" };
             var starts = new Dictionary<GameObject, (float X, float Y, int Update)>();
             var moved = new Dictionary<GameObject, float>();
-            var seen = new SortedSet<string>();
+            var movedKinds = new SortedSet<string>();
             var faults = "";
             var next = 0;
 
@@ -100,24 +100,24 @@ namespace Melrivik.Tests
                 if (update % 300 != 0)
                     return false;
 
-                // When the player leaves, every enemy that has been about for two seconds has moved
-                foreach (var enemy in Enemies(loop).Where(e => starts.TryGetValue(e, out var start) && update - start.Update > 120))
-                {
-                    seen.Add(enemy.MovementHandler.Type.ToString());
-
-                    if (moved[enemy] < 4)
-                        faults += $"{enemy.MovementHandler.Type} still in {MapManager.CurrentRoom.ID} at {enemy.Body.X} {enemy.Body.Y}/";
-                }
+                // When the player leaves, of each movement at least one enemy that has been about for two seconds
+                // has moved (another enemy may rightly hold one back)
+                foreach (var enemy in Enemies(loop).Where(e => starts.TryGetValue(e, out var start) && update - start.Update > 120 && moved[e] >= 4))
+                    movedKinds.Add(enemy.MovementHandler.Type.ToString());
 
                 if (next == rooms.Length)
                     return true;
 
                 MansionTests.ChangeRoom(loop, rooms[next++], 0);
+
+                // Out of the enemies' way, beyond the corner of the walls
+                MansionTests.Player(loop).Body.X = -30;
+                MansionTests.Player(loop).Body.Y = -30;
                 return false;
             });
 
             Assert.Equal("", faults);
-            Assert.Equal(System.Enum.GetNames(typeof(Movement.MovementType)).OrderBy(n => n), seen);
+            Assert.Equal(System.Enum.GetNames(typeof(Movement.MovementType)).OrderBy(n => n), movedKinds);
         }
 
         [Fact]

@@ -123,6 +123,9 @@ namespace Melrivik.Tests
                     coin.RefreshIso();
                     MansionTests.ChangeRoom(loop, "002", 0);
                     MansionTests.ChangeRoom(loop, "001", 1);
+
+                    // The room's enemies, built anew, would push the coin
+                    MansionTests.Calm(loop);
                 }
                 else if (update == 5)
                 {
