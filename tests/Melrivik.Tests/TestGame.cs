@@ -69,6 +69,9 @@ namespace Melrivik.Tests
             _updates = 0;
             _done = false;
 
+            // The time since the last test's frames is not the game's to catch up on
+            game.ResetElapsedTime();
+
             try
             {
                 while (!_done)
