@@ -174,7 +174,7 @@ namespace Melrivik.Modules
 
 			_roomEnemies.RemoveByRoomID(room.ID);
 
-			foreach (var enemy in _enemies.Where(e => !e.IsDead))
+			foreach (var enemy in _enemies.Where(e => !e.IsDead && e.IsoObject.Visible))
 				_roomEnemies.Add(new RoomEnemy(room.ID, enemy.IsoObject.TypeID, (int)enemy.Body.X, (int)enemy.Body.Y, enemy.IsoObject.Facing, enemy.Colour));
 
 			foreach (var actor in new[] { _grimReaper, _devil, _ghost, _frankenstein, _quasimodo })

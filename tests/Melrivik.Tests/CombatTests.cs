@@ -108,6 +108,11 @@ namespace Melrivik.Tests
                 if (next == rooms.Length)
                     return true;
 
+                // The first room's spiders, not yet appeared, wait at one spot when the player leaves
+                if (update == 0)
+                    foreach (var enemy in Enemies(loop))
+                        (enemy.Body.X, enemy.Body.Y) = (30, 30);
+
                 MansionTests.ChangeRoom(loop, rooms[next++], 0);
 
                 // Out of the enemies' way, beyond the corner of the walls
@@ -210,7 +215,10 @@ namespace Melrivik.Tests
 
             MansionTests.Play((loop, update) =>
             {
-                if (update == 0)
+                TestGame.Set(loop, "_invincibilityCounter", 10);
+
+                // Once they have all appeared
+                if (Enemies(loop).All(e => e.IsoObject.Visible))
                 {
                     counts += Enemies(loop).Count + "/";
                     MansionTests.ChangeRoom(loop, "002", 0);
