@@ -338,6 +338,7 @@ namespace Melrivik.Modules
 		{
 			// Clear out the scene
 			IsoEngine.Scene.Clear();
+			IsoEngine.Graphics.SetRenderTarget(null);
 			
 			base.Terminate();
 		}

@@ -228,6 +228,10 @@ namespace Melrivik.Tests
                 if (update == 82)
                     log += TestGame.Field<GameLoopState>(loop, "_state") + "/";
 
+                // A slow frame as the ending closes: the game catches up and draws nothing that tick
+                if (TestGame.Field<GameLoopState>(loop, "_state") == GameLoopState.AtTheEnd && TestGame.Field<int>(loop, "_stateCounter") == 355)
+                    System.Threading.Thread.Sleep(400);
+
                 return false;
             }, untilModule: ModuleBase.Modules.Completed);
 
