@@ -13,6 +13,12 @@ namespace Melrivik
         [STAThread]
         static void Main()
         {
+            // Only one copy of the game runs at a time
+            if (!singleton.WaitOne(0))
+            {
+                return;
+            }
+
             try
             {
                 using (var game = new Main())

@@ -103,7 +103,7 @@ namespace Melrivik.Iso
             Type = definition.Type;
             Speed = definition.Speed;
             FacingMultiplier = definition.FacingMultiplier;
-            CurrentFrame = FacingMultiplier * (int)entity.Facing;
+            CurrentFrame = FrameSet[0] + FacingMultiplier * (int)entity.Facing;
             DormantMin = definition.DormantMin;
             DormantMax = definition.DormantMax;
             DormantCounter = (int)IsoEngine.GetRandom(0, definition.DormantStart);          // makes sure different sprites don't blink in sync

@@ -59,18 +59,18 @@ namespace Melrivik.Iso
         {
             string result = string.Empty;
             result += $"Entity e{index} = IsoEngine.Scene.AddEntity(\"Entity{index}\", \"{TypeID}\", 0, 0, 0);\n";
-            result += $"e{index}.Position.X = {Position.X}f;\n";
-            result += $"e{index}.Position.Y = {Position.Y}f;\n";
-            result += $"e{index}.Position.Z = {Position.Z}f;\n";
+            result += FormattableString.Invariant($"e{index}.Position.X = {Position.X}f;\n");
+            result += FormattableString.Invariant($"e{index}.Position.Y = {Position.Y}f;\n");
+            result += FormattableString.Invariant($"e{index}.Position.Z = {Position.Z}f;\n");
             result += $"e{index}.Anim.CurrentFrame = {Anim.CurrentFrame};\n";
             result += $"e{index}.RenderType = RenderTypes.{RenderType.ToString()};\n";
             result += $"e{index}.Facing = EntityDirection.{Facing.ToString()};\n";
             if (ColourSwapIndex > -1)
             {
-                result += $"e{index}.ColourSwapIndex = {ColourSwapIndex};\n";
-                result += $"e{index}.ColourSwapR = {ColourSwapR}f;\n";
-                result += $"e{index}.ColourSwapG = {ColourSwapG}f;\n";
-                result += $"e{index}.ColourSwapB = {ColourSwapB}f;\n";
+                result += FormattableString.Invariant($"e{index}.ColourSwapIndex = {ColourSwapIndex};\n");
+                result += FormattableString.Invariant($"e{index}.ColourSwapR = {ColourSwapR}f;\n");
+                result += FormattableString.Invariant($"e{index}.ColourSwapG = {ColourSwapG}f;\n");
+                result += FormattableString.Invariant($"e{index}.ColourSwapB = {ColourSwapB}f;\n");
             }
             return result;
         }
@@ -98,7 +98,7 @@ namespace Melrivik.Iso
                                     {
                                         float relativeX = otherEntity.Position.ScreenRectangle.X - Position.ScreenRectangle.X;
                                         float relativeY = otherEntity.Position.ScreenRectangle.Y - Position.ScreenRectangle.Y;
-                                        newMaskKey += "_" + otherEntity.ID + otherEntity.Anim.CurrentFrame + relativeX + relativeY;
+                                        newMaskKey += "_" + otherEntity.ID + ":" + otherEntity.Anim.CurrentFrame + ":" + relativeX + ":" + relativeY;
                                         MaskList.Add(otherEntity);
                                     }
                                 }
@@ -148,7 +148,7 @@ namespace Melrivik.Iso
                                     {
                                         float relativeX = otherEntity.Position.OverheadRectangle.X - Position.OverheadRectangle.X;
                                         float relativeY = otherEntity.Position.OverheadRectangle.Y - Position.OverheadRectangle.Y;
-                                        newShadowKey += "_" + otherEntity.ID + relativeX + relativeY + otherEntity.Anim.CurrentFrame;
+                                        newShadowKey += "_" + otherEntity.ID + ":" + relativeX + ":" + relativeY + ":" + otherEntity.Anim.CurrentFrame;
                                         ShadowList.Add(otherEntity);
                                     }
                                 }
@@ -195,6 +195,7 @@ namespace Melrivik.Iso
             }
             else
             {
+                LastShadowKey = string.Empty;                               // wiped below, so drawn afresh when shown
                 IsoEngine.Graphics.SetRenderTarget(LiveShadow);
                 IsoEngine.Graphics.Clear(Color.White);                      // blank canvas
                 IsoEngine.Graphics.SetRenderTarget(null);

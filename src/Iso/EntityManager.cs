@@ -190,6 +190,7 @@ namespace Melrivik.Iso
                     Entity temp = CreateEntity("TEMP", entityType, 0, 0, 0);
                     DefEntityType definition = GetEntityTypeDefinition(entityType);
                     RegisterFrames(temp, definition);
+                    temp.Destroy();
                     return GetEntityFrame(frameType, entityType, index, mandatory, false);
                 }
 
@@ -244,7 +245,7 @@ namespace Melrivik.Iso
                     entity.Anim = new Animation();
                 }
 
-                changedApplied = true;
+                changedApplied = definition != null || animationID == "DEFAULT";
             }
 
             return changedApplied;
@@ -415,7 +416,7 @@ namespace Melrivik.Iso
                         var key = type.ID + "_" + indexCount;
                         var newImage = IsoEngine.CreateRenderTarget(frameWidth, frameHeight);
                         var newMask = IsoEngine.CreateRenderTarget(frameWidth, frameHeight);
-                        SpriteBatch renderBatch = new SpriteBatch(IsoEngine.Graphics);
+                        using SpriteBatch renderBatch = new SpriteBatch(IsoEngine.Graphics);
 
                         IsoEngine.Graphics.SetRenderTarget(newImage);
                         IsoEngine.Graphics.Clear(Color.Transparent);
@@ -479,7 +480,7 @@ namespace Melrivik.Iso
                             var key = type.ID + "_" + indexCount;
                             var newImage = IsoEngine.CreateRenderTarget(type.FrameSize.Width, type.FrameSize.Height);
                             var newMask = IsoEngine.CreateRenderTarget(type.FrameSize.Width, type.FrameSize.Height);
-                            SpriteBatch renderBatch = new SpriteBatch(IsoEngine.Graphics);
+                            using SpriteBatch renderBatch = new SpriteBatch(IsoEngine.Graphics);
 
                             IsoEngine.Graphics.SetRenderTarget(newMask);
                             IsoEngine.Graphics.Clear(Color.White);
@@ -538,7 +539,7 @@ namespace Melrivik.Iso
                         var key = type.ID + "_" + frame;
                         var newImage = IsoEngine.CreateRenderTarget(type.FrameSize.Width, type.FrameSize.Height);
                         var newMask = IsoEngine.CreateRenderTarget(type.FrameSize.Width, type.FrameSize.Height);
-                        SpriteBatch renderBatch = new SpriteBatch(IsoEngine.Graphics);
+                        using SpriteBatch renderBatch = new SpriteBatch(IsoEngine.Graphics);
 
                         IsoEngine.Graphics.SetRenderTarget(newMask);
                         IsoEngine.Graphics.Clear(Color.White);

@@ -104,7 +104,7 @@ namespace Melrivik.Objects
                     BulletsBounce = true;
                     MaxRoomEnemies = 999;
                     PlayerMaxSpeed = WITCH_SPEED_NORMAL;
-                    DecellerationRate = WITCH_SPEED_NORMAL;
+                    DecellerationRate = 0.85f;
                     Seeds = new List<int> { 301, 302, 303, 304, 306 };
 
                     break;

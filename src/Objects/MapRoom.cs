@@ -71,7 +71,7 @@ namespace Melrivik.Objects
                 }
                 foreach (string blocker in template.Blockers)
                 {
-                    string[] parts = blocker.Split(' ');
+                    string[] parts = blocker.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                     if (parts.Length < 4)
                     {
                         throw new Exception("Invalid blocker position attribute");

@@ -287,7 +287,7 @@ namespace Melrivik.Objects
                 OrbitAngle += OrbitSpeed;
 
             if (OrbitAngle > Math.PI * 2)
-                OrbitAngle = 0;
+                OrbitAngle -= (float)(Math.PI * 2);
 
             float newPosX = OrbitCentreX + (float)(Math.Sin(OrbitAngle) * OrbitRadius);
             float newPosY = OrbitCentreY + (float)(Math.Cos(OrbitAngle) * OrbitRadius);

@@ -34,6 +34,7 @@ namespace Melrivik.Physics2D
         {
             _entityList = new P2DEntityList();
             _collisionExclusionList = new List<string>();
+            _collisionList = new List<string>();
         }
 
         /// <summary>
@@ -177,8 +178,8 @@ namespace Melrivik.Physics2D
         /// </summary>
         public float GetDistanceBetweenEntities(P2DEntity e1, P2DEntity e2)
         {
-            float x = (e1.X + (e1.SizeX / 2)) - (e2.X + (e2.SizeX / 2));
-            float y = (e1.Y + (e1.SizeY / 2)) - (e2.Y + (e2.SizeY / 2));
+            float x = (e1.X + (e1.SizeX / 2f)) - (e2.X + (e2.SizeX / 2f));
+            float y = (e1.Y + (e1.SizeY / 2f)) - (e2.Y + (e2.SizeY / 2f));
             return (float)Math.Sqrt(x * x + y * y);
         }
 

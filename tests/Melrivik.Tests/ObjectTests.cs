@@ -263,6 +263,36 @@ namespace Melrivik.Tests
         }
 
         [Fact]
+        public void APlayerHiddenAndShownAgainIsShadedAgainByTheObjectAboveThem()
+        {
+            var log = "";
+
+            MansionTests.Play((loop, update) =>
+            {
+                var player = MansionTests.Player(loop).IsoObject;
+
+                if (update == 0)
+                {
+                    MansionTests.Calm(loop);
+                    Iso.IsoEngine.Scene.AddEntity("Above", "RedKey", (int)player.Position.X, (int)player.Position.Y, (int)player.Position.Z + player.SizeZ);
+                }
+
+                var pixels = new Microsoft.Xna.Framework.Color[player.LiveShadow.Width * player.LiveShadow.Height];
+                player.LiveShadow.GetData(pixels);
+                var shaded = pixels.Any(p => p.A == 255 && p != Microsoft.Xna.Framework.Color.White) ? "shaded" : "clear";
+
+                // Shaded, then hidden until the shadow is wiped, then shown where they were
+                if (!log.EndsWith(shaded))
+                    log += "/" + shaded;
+
+                player.Visible = log != "/clear/shaded";
+                return log == "/clear/shaded/clear/shaded" || update == 200;
+            });
+
+            Assert.Equal("/clear/shaded/clear/shaded", log);
+        }
+
+        [Fact]
         public void EachChestHoldsADifferentChestObjectDrawnByTheSeed()
         {
             TestGame.Start(ModuleBase.Modules.MainMenu);

@@ -25,7 +25,7 @@ namespace Melrivik.Iso.DataDefinition {
             return int.Parse(GetString(path, defaultValue.ToString()));
         }
         public int[] GetIntArray(string path, string defaultValue) {
-            string[] parts = GetString(path, defaultValue).Split(' ');
+            string[] parts = GetString(path, defaultValue).Split(' ', StringSplitOptions.RemoveEmptyEntries);
             int[] res = new int[parts.Length];
             for (int i = 0; i < parts.Length; i++) {
                 res[i] = int.Parse(parts[i]);
