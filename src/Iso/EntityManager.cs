@@ -238,7 +238,7 @@ namespace Melrivik.Iso
 
                 if (definition != null)
                 {
-                    entity.Anim = new Animation(definition, entity) { CurrentFrame = definition.Frames[0] + definition.FacingMultiplier * (int)entity.Facing };
+                    entity.Anim = new Animation(definition, entity);
                 }
                 else if (animationID == "DEFAULT")
                 {

@@ -293,6 +293,19 @@ namespace Melrivik.Tests
         }
 
         [Fact]
+        public void AnAnimationShowsItsFirstFrameBeforeItsFirstChange()
+        {
+            TestGame.Start(ModuleBase.Modules.MainMenu);
+            var glass = Iso.IsoEngine.EntityManager.CreateEntity("Glass", "Particle", 0, 0, 0);
+
+            // The broken glass of a particle is frame 10 of the effects, and holds there
+            glass.SetAnimation("GLASS");
+            glass.Destroy();
+
+            Assert.Equal(10, glass.Anim.CurrentFrame);
+        }
+
+        [Fact]
         public void EachChestHoldsADifferentChestObjectDrawnByTheSeed()
         {
             TestGame.Start(ModuleBase.Modules.MainMenu);
