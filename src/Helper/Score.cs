@@ -19,14 +19,14 @@ namespace Melrivik.Helper {
         public string Name { get; set; } = string.Empty;
 
         /// <summary>
-        /// Gets or sets the display score1
+        /// Gets or sets the display time taken
         /// </summary>
-        public string Score1 { get; set; } = string.Empty;
+        public string TimeTaken { get; set; } = string.Empty;
 
         /// <summary>
-        /// Gets or sets the score2
+        /// Gets or sets the percentage of rooms visited
         /// </summary>
-        public int Score2 { get; set; }
+        public int RoomsVisited { get; set; }
         #endregion
 
         /// <summary>
@@ -45,8 +45,8 @@ namespace Melrivik.Helper {
                 int m = (int)(total - (h * 3600)) / 60;
                 int s = (int)total - (h * 3600) - (m * 60);
 
-                Score1 = $"{h.ToString("00")}h {m.ToString("00")}m {s.ToString("00")}s";
-                Score2 = int.Parse(scores[3]);
+                TimeTaken = $"{h.ToString("00")}h {m.ToString("00")}m {s.ToString("00")}s";
+                RoomsVisited = int.Parse(scores[3]);
             }
         }
     }

@@ -382,7 +382,7 @@ namespace Melrivik.Iso
 
             if (type.ContentImage != string.Empty && !_baseImageList.ContainsKey(type.ID + "_0"))
             {
-                var useCase = type.ContentImageFlip ? SpriteEffects.FlipHorizontally : SpriteEffects.None;
+                var spriteEffect = type.ContentImageFlip ? SpriteEffects.FlipHorizontally : SpriteEffects.None;
                 var baseImage = IsoEngine.ContentInstance.Load<Texture2D>(type.ContentImage);
                 int itemCount;
 
@@ -426,7 +426,7 @@ namespace Melrivik.Iso
                             baseImage,
                             new Rectangle(0, 0, frameWidth, frameHeight),
                             new Rectangle(indexX, indexY, frameWidth, frameHeight),
-                            Color.White, 0, Vector2.Zero, useCase, 0);
+                            Color.White, 0, Vector2.Zero, spriteEffect, 0);
                         renderBatch.End();
 
                         IsoEngine.Graphics.SetRenderTarget(null);
@@ -490,7 +490,7 @@ namespace Melrivik.Iso
                                 baseImage,
                                 new Rectangle(0, 0, frameWidth, frameHeight),
                                 new Rectangle(indexX, indexY + type.FrameSize.Height, frameWidth, frameHeight),
-                                Color.White, 0, Vector2.Zero, useCase, 0);
+                                Color.White, 0, Vector2.Zero, spriteEffect, 0);
                             renderBatch.End();
 
                             IsoEngine.Graphics.SetRenderTarget(null);
@@ -502,7 +502,7 @@ namespace Melrivik.Iso
                                 baseImage,
                                 new Rectangle(0, 0, frameWidth, frameHeight),
                                 new Rectangle(indexX, indexY + (type.FrameSize.Height * 2), frameWidth, frameHeight),
-                                Color.Blue, 0, Vector2.Zero, useCase, 0);
+                                Color.Blue, 0, Vector2.Zero, spriteEffect, 0);
                             renderBatch.End();
 
                             IsoEngine.Graphics.SetRenderTarget(null);
@@ -549,7 +549,7 @@ namespace Melrivik.Iso
                             shadowImage,
                             new Rectangle(0, 0, frameWidth, frameHeight),
                             new Rectangle(0, 0, frameWidth, frameHeight),
-                            Color.White, 0, Vector2.Zero, useCase, 0);
+                            Color.White, 0, Vector2.Zero, spriteEffect, 0);
                         renderBatch.End();
 
                         IsoEngine.Graphics.SetRenderTarget(null);
@@ -561,7 +561,7 @@ namespace Melrivik.Iso
                             shadowImage,
                             new Rectangle(0, 0, frameWidth, frameHeight),
                             new Rectangle(0, frameHeight, frameWidth, frameHeight),
-                            Color.Blue, 0, Vector2.Zero, useCase, 0);
+                            Color.Blue, 0, Vector2.Zero, spriteEffect, 0);
                         renderBatch.End();
 
                         IsoEngine.Graphics.SetRenderTarget(null);

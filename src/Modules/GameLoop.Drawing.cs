@@ -226,8 +226,8 @@ namespace Melrivik.Modules
                     var borderColour = _stateCounter < 141 ? GraphicsManager.GetColour(9) : GraphicsManager.GetColour(9 + ((_stateCounter - 141) / 30));
                     GraphicsManager.Draw(GameOverBorder, new Vector2(160, _popupPosition + 43), borderColour);
                     GraphicsManager.DrawText(Font.Main, 240, (int)_popupPosition + 72, "Game Over", GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(14));
-                    GraphicsManager.DrawText(Font.Main, 240, (int)_popupPosition + 95, "Time Taken: " + _score1, GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(7));
-                    GraphicsManager.DrawText(Font.Main, 240, (int)_popupPosition + 108, "Rooms Visited: " + _score2 + "%", GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(7));
+                    GraphicsManager.DrawText(Font.Main, 240, (int)_popupPosition + 95, "Time Taken: " + _timeTaken, GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(7));
+                    GraphicsManager.DrawText(Font.Main, 240, (int)_popupPosition + 108, "Rooms Visited: " + _roomsVisited + "%", GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(7));
                     GraphicsManager.Draw(IsoEngine.EntityManager.GetEntityFrame(FrameType.Base, "Skull1", 0, true, true), new Vector2(211, _popupPosition + 133 + (int)(System.Math.Sin(_gameOverSkullAngle) * 2)), Color.White);
                     GraphicsManager.Draw(IsoEngine.EntityManager.GetEntityFrame(FrameType.Base, "Skull1", 0, true, true), new Vector2(231, _popupPosition + 133 + (int)(System.Math.Sin(_gameOverSkullAngle + 2.0d) * 2)), Color.White);
                     GraphicsManager.Draw(IsoEngine.EntityManager.GetEntityFrame(FrameType.Base, "Skull1", 0, true, true), new Vector2(251, _popupPosition + 133 + (int)(System.Math.Sin(_gameOverSkullAngle + 4.0d) * 2)), Color.White);

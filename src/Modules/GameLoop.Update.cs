@@ -33,8 +33,8 @@ namespace Melrivik.Modules
 		private Color _invincibilityColour = Color.White;
 		private Vector2 _mapMarkerPosition;
 		private Vector2 _grimReaperMapMarkerPosition;
-		private string _score1 = string.Empty;
-		private int _score2;
+		private string _timeTaken = string.Empty;
+		private int _roomsVisited;
 		private int _quitOption = -1;
 		private string _message = string.Empty;
 		private int _messageWobble;
@@ -172,7 +172,7 @@ namespace Melrivik.Modules
 
 			var time = TimeSpan.FromMilliseconds(GameHelper.GameTimerMilliseconds);
 			_timeString = $"{(int)time.TotalMinutes:00}:{time.Seconds:00}";
-			_score1 = $"{(int)time.TotalHours:00}h {time.Minutes:00}m {time.Seconds:00}s";
+			_timeTaken = $"{(int)time.TotalHours:00}h {time.Minutes:00}m {time.Seconds:00}s";
 		}
 
 		/// <summary>
@@ -253,7 +253,7 @@ namespace Melrivik.Modules
 				}
 			}
 
-			_score2 = (int)(MapManager.MapData.Rooms.CountVisited() / (MapManager.MapData.RoomCount / 100f));
+			_roomsVisited = (int)(MapManager.MapData.Rooms.CountVisited() / (MapManager.MapData.RoomCount / 100f));
 		}
 
 		/// <summary>

@@ -28,8 +28,8 @@ namespace Melrivik.Modules
         private int _stageCounter;
         private string _name = Helper.ConfigHelper.OnlineName;
         private WebResult _submitResult;
-        private int _score1;
-        private int _score2;
+        private int _timeTaken;
+        private int _roomsVisited;
         private int _cursorX;
         private int _cursorY;
         private int _cursorXStore;
@@ -61,8 +61,8 @@ namespace Melrivik.Modules
             _border = GraphicsManager.ContentObject.Load<Texture2D>("Graphics/Menus/CornerBorder");
 
             // Calculate the time and game completeness
-            _score1 = (int)(GameHelper.GameTimerMilliseconds / 1000);
-            _score2 = (int)(MapManager.MapData.Rooms.CountVisited() / (MapManager.MapData.RoomCount / 100f));
+            _timeTaken = (int)(GameHelper.GameTimerMilliseconds / 1000);
+            _roomsVisited = (int)(MapManager.MapData.Rooms.CountVisited() / (MapManager.MapData.RoomCount / 100f));
 
             if (_name != string.Empty)
             {
@@ -184,7 +184,7 @@ namespace Melrivik.Modules
                                 _animationCounter = 0;
 
                                 // Do the post on a seperate thread so we don't stop the game loop whilst doing the web calls
-                                _postTask = new Task(() => { _submitResult = ScoreHelper.PostScore(_name, _score1, _score2); });
+                                _postTask = new Task(() => { _submitResult = ScoreHelper.PostScore(_name, _timeTaken, _roomsVisited); });
                                 _postTask.Start();
                             }
                             else
@@ -377,8 +377,8 @@ namespace Melrivik.Modules
 
                                 GraphicsManager.DrawText(Font.Main, 90, 99 + (index * 13) - (_animationCounter), _scores[index].Position.ToString(), GraphicsManager.Alignment.Left, colour, 0);
                                 GraphicsManager.DrawText(Font.Main, 120, 99 + (index * 13) - (_animationCounter), _scores[index].Name, GraphicsManager.Alignment.Left, colour, 0);
-                                GraphicsManager.DrawText(Font.Main, 305, 99 + (index * 13) - (_animationCounter), _scores[index].Score1.ToString(), GraphicsManager.Alignment.Left, colour, 0);
-                                GraphicsManager.DrawText(Font.Main, 389, 99 + (index * 13) - (_animationCounter), _scores[index].Score2.ToString("00") + "%", GraphicsManager.Alignment.Right, colour, 0);
+                                GraphicsManager.DrawText(Font.Main, 305, 99 + (index * 13) - (_animationCounter), _scores[index].TimeTaken.ToString(), GraphicsManager.Alignment.Left, colour, 0);
+                                GraphicsManager.DrawText(Font.Main, 389, 99 + (index * 13) - (_animationCounter), _scores[index].RoomsVisited.ToString("00") + "%", GraphicsManager.Alignment.Right, colour, 0);
                             }
 
                             // Footer text

@@ -54,9 +54,9 @@ namespace Melrivik.Objects
             this.Level = 0;
             this.MusicTransition = XmlHelper.GetBool("@MusicTransition", false);
 
-            foreach (XmlNode node1 in definitionNode.SelectNodes("Template"))
+            foreach (XmlNode templateNode in definitionNode.SelectNodes("Template"))
             {
-                XmlHelper.SetDataSource(node1);
+                XmlHelper.SetDataSource(templateNode);
                 string type = XmlHelper.GetString("@Type", string.Empty);
                 Point3 position = XmlHelper.GetPoint3("@Position", "0 0 0");
 

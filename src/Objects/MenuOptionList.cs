@@ -26,9 +26,9 @@ namespace Melrivik.Objects
             this.Position = position;
         }
 
-        public void Add(string text, List<int> imageList, string command, bool causesAnimationRest)
+        public void Add(string text, List<int> imageList, string command, bool causeAnimationReset)
         {
-            base.Add(new MenuOption(text, imageList, command, causesAnimationRest));
+            base.Add(new MenuOption(text, imageList, command, causeAnimationReset));
             this.Refresh();
         }
 

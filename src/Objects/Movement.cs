@@ -38,7 +38,7 @@ namespace Melrivik.Objects
         int _startCounter;
         int _pauseDelay;
         int _pauseCounter = -1;
-        static int[] _enemyColours2 = new int[] { 2, 3, 4 };
+        static int[] _enemyColours = new int[] { 2, 3, 4 };
 
         public Movement(MovementType type, int spawnCountdown)
         {
@@ -615,7 +615,7 @@ namespace Melrivik.Objects
                 _pauseCounter--;
                 if (_pauseCounter % 5 == 0)
                 {
-                    e.Colour = _enemyColours2[GameHelper.GetRandomInt(0, _enemyColours2.Length - 1)];
+                    e.Colour = _enemyColours[GameHelper.GetRandomInt(0, _enemyColours.Length - 1)];
                     GraphicsManager.SetColourSwap(e.IsoObject, e.Colour);
                 }
             }

@@ -59,12 +59,12 @@ namespace Melrivik.Objects
             Initialise(type, posX, posY, posZ, 0);
         }
 
-        public Particle(ParticleType type, int posX, int posY, int posZ, int param1)
+        public Particle(ParticleType type, int posX, int posY, int posZ, int sparkColour)
         {
-            Initialise(type, posX, posY, posZ, param1);
+            Initialise(type, posX, posY, posZ, sparkColour);
         }
 
-        public void Initialise(ParticleType type, int posX, int posY, int posZ, int param1)
+        public void Initialise(ParticleType type, int posX, int posY, int posZ, int sparkColour)
         {
             string isoObjectID = "PARTICLE" + Particle._particleID.ToString();
             Particle._particleID++;
@@ -72,7 +72,7 @@ namespace Melrivik.Objects
             Type = type;
             IsoObject = IsoEngine.Scene.AddEntity(isoObjectID, "Particle", posX, posY, posZ);
             IsoObject.IsMaskable = false;
-            SetupParticle(param1);
+            SetupParticle(sparkColour);
         }
 
         public void Update()
@@ -125,11 +125,11 @@ namespace Melrivik.Objects
 
                         _radialOffset += _radialSpeed;
 
-                        float x5 = (float)(Math.Sin(_radialOffset) * _radius);
-                        float y5 = (float)(Math.Cos(_radialOffset) * (_radius * 2));
+                        float leftY = (float)(Math.Sin(_radialOffset) * _radius);
+                        float leftZ = (float)(Math.Cos(_radialOffset) * (_radius * 2));
 
-                        IsoObject.Position.Y = _centrePosY + x5;
-                        IsoObject.Position.Z = _centrePosZ + y5;
+                        IsoObject.Position.Y = _centrePosY + leftY;
+                        IsoObject.Position.Z = _centrePosZ + leftZ;
                         break;
                     case ParticleMovement.CircularVerticalRight:
                         _radius += 0.4f;
@@ -137,17 +137,17 @@ namespace Melrivik.Objects
 
                         _radialOffset += _radialSpeed;
 
-                        float x6 = (float)(Math.Sin(_radialOffset) * _radius);
-                        float y6 = (float)(Math.Cos(_radialOffset) * (_radius * 2));
+                        float rightX = (float)(Math.Sin(_radialOffset) * _radius);
+                        float rightZ = (float)(Math.Cos(_radialOffset) * (_radius * 2));
 
-                        IsoObject.Position.X = _centrePosX + x6;
-                        IsoObject.Position.Z = _centrePosZ + y6;
+                        IsoObject.Position.X = _centrePosX + rightX;
+                        IsoObject.Position.Z = _centrePosZ + rightZ;
                         break;
                 }
             }
         }
 
-        private void SetupParticle(int param1)
+        private void SetupParticle(int sparkColour)
         {
             switch(Type)
             {
@@ -206,7 +206,7 @@ namespace Melrivik.Objects
                     _centrePosY = IsoObject.Position.Y;
                     _centrePosZ = IsoObject.Position.Z;
 
-                    switch(param1)
+                    switch(sparkColour)
                     {
                         case 0:
                             IsoObject.SetAnimation("REDSPARK");

@@ -11,9 +11,9 @@ namespace Melrivik.Objects
         {
             ParticleList deadList = new ParticleList();
 
-            foreach (Particle label in this)
-                if (label.Life == 0)
-                    deadList.Add(label);
+            foreach (Particle particle in this)
+                if (particle.Life == 0)
+                    deadList.Add(particle);
 
             return deadList;
         }
@@ -23,8 +23,8 @@ namespace Melrivik.Objects
         /// </summary>
         public void DestroyAll()
         {
-            foreach (Particle label in this)
-                label.IsoObject.Destroy();
+            foreach (Particle particle in this)
+                particle.IsoObject.Destroy();
         }
 
         /// <summary>
@@ -32,8 +32,8 @@ namespace Melrivik.Objects
         /// </summary>
         public void Update()
         {
-            foreach (Particle label in this)
-                label.Update();
+            foreach (Particle particle in this)
+                particle.Update();
         }
     }
 }

@@ -74,7 +74,7 @@ namespace Melrivik.Tests
             Assert.Equal((WebResult.ResultCode.Block, ""), (blocked.Code, blocked.Data));
             Assert.Equal((WebResult.ResultCode.Error, "bad name"), (error.Code, error.Data));
             Assert.Equal(2, scores.Count);
-            Assert.Equal((3, "ANNA", "01h 02m 05s", 80), (scores[0].Position, scores[0].Name, scores[0].Score1, scores[0].Score2));
+            Assert.Equal((3, "ANNA", "01h 02m 05s", 80), (scores[0].Position, scores[0].Name, scores[0].TimeTaken, scores[0].RoomsVisited));
             Assert.Empty(new ScoreList(""));
         }
 
