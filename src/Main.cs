@@ -226,12 +226,12 @@ namespace Melrivik
 
                 _shakeFlip = !_shakeFlip;
 
-                var deltaY = deltaX;
+                var offsetX = deltaX;
 
                 if (_shakeFlip)
-                    deltaY = -deltaY;
+                    offsetX = -offsetX;
 
-                var shakeRectangle = new Rectangle(deltaY, 0, GraphicsManager.FlipRectangleDestination.Width, GraphicsManager.FlipRectangleDestination.Height);
+                var shakeRectangle = new Rectangle(offsetX, 0, GraphicsManager.FlipRectangleDestination.Width, GraphicsManager.FlipRectangleDestination.Height);
                 GraphicsManager.MainSpriteBatch.Draw(_currentModule.BackBuffer, shakeRectangle, GraphicsManager.FlipRectangleSource, Color.White);
                 DrawShake--;
             }
@@ -244,13 +244,13 @@ namespace Melrivik
 
             if (PaletteIndependentTextures.Count > 0)
             {
-                var deltaX = (float)GraphicsManager.FlipRectangleDestination.Width / 480f;
-                var deltaY = (float)GraphicsManager.FlipRectangleDestination.Height / 270f;
+                var scaleX = (float)GraphicsManager.FlipRectangleDestination.Width / GraphicsManager.ScreenWidth;
+                var scaleY = (float)GraphicsManager.FlipRectangleDestination.Height / GraphicsManager.ScreenHeight;
 
                 foreach (var piTexture in PaletteIndependentTextures)
                 {
                     GraphicsManager.MainSpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, smoothing, DepthStencilState.Default, RasterizerState.CullNone);
-                    GraphicsManager.Draw(MainMenu.Palettes, piTexture.SourceRectangle, new Rectangle((int)((float)piTexture.Destination.X * deltaX), (int)((float)piTexture.Destination.Y * deltaY), (int)((float)piTexture.SourceRectangle.Width * deltaX), (int)((float)piTexture.SourceRectangle.Height * deltaY)), Color.White);
+                    GraphicsManager.Draw(MainMenu.Palettes, piTexture.SourceRectangle, new Rectangle((int)(piTexture.Destination.X * scaleX), (int)(piTexture.Destination.Y * scaleY), (int)(piTexture.SourceRectangle.Width * scaleX), (int)(piTexture.SourceRectangle.Height * scaleY)), Color.White);
                     GraphicsManager.MainSpriteBatch.End();
                 }
             }

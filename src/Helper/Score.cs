@@ -41,9 +41,9 @@ namespace Melrivik.Helper {
                 Name = scores[1];
 
                 int total = int.Parse(scores[2]);
-                int h = (int)total / 3600;
-                int m = (int)(total - (h * 3600)) / 60;
-                int s = (int)total - (h * 3600) - (m * 60);
+                int h = total / 3600;
+                int m = (total - (h * 3600)) / 60;
+                int s = total - (h * 3600) - (m * 60);
 
                 TimeTaken = $"{h.ToString("00")}h {m.ToString("00")}m {s.ToString("00")}s";
                 RoomsVisited = int.Parse(scores[3]);

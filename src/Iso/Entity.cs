@@ -343,8 +343,7 @@ namespace Melrivik.Iso
             //    c. Otherwise the otherEntity is not an overlap (they are altitude stacked in the overhead rectangle)
 
             int thisAltitude = (int)Position.Z;
-            Rectangle thisRectangle = new Rectangle(Position.OverheadRectangle.X, Position.OverheadRectangle.Y, Position.OverheadRectangle.Width, Position.OverheadRectangle.Height);
-            bool isOverlapping = thisRectangle.Intersects(otherEntity.Position.OverheadRectangle);
+            bool isOverlapping = Position.OverheadRectangle.Intersects(otherEntity.Position.OverheadRectangle);
             if (isOverlapping)
             {
                 isOverlapping = false;

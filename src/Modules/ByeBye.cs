@@ -92,7 +92,7 @@ namespace Melrivik.Modules
             GraphicsManager.SetRenderTarget(BackBuffer);
             GraphicsManager.MainSpriteBatch.Begin(SpriteSortMode.Deferred);
 
-            GraphicsManager.Draw((Texture2D)IsoEngine.EntityManager.GetEntityFrame(FrameType.Base, _character, 1, true, true), new Vector2(_posX, 105), Color.White);
+            GraphicsManager.Draw(IsoEngine.EntityManager.GetEntityFrame(FrameType.Base, _character, 1, true, true), new Vector2(_posX, 105), Color.White);
             GraphicsManager.DrawText(Font.Main, _posX + 44, 122, _text, GraphicsManager.Alignment.Left, GraphicsManager.GetColour((int)_colour));
 
             GraphicsManager.MainSpriteBatch.End();

@@ -53,9 +53,9 @@ namespace Melrivik.Modules
                         if (_flashEffectRandom && ConfigHelper.DrawEffects)
                         {
                             var colour = GraphicsManager.GetColour(GameHelper.GetRandomInt(9, 14));
-                            GraphicsManager.EffectMonochrome.Parameters["r"].SetValue(colour.R / (float)255);
-                            GraphicsManager.EffectMonochrome.Parameters["g"].SetValue(colour.G / (float)255);
-                            GraphicsManager.EffectMonochrome.Parameters["b"].SetValue(colour.B / (float)255);
+                            GraphicsManager.EffectMonochrome.Parameters["r"].SetValue(colour.R / 255f);
+                            GraphicsManager.EffectMonochrome.Parameters["g"].SetValue(colour.G / 255f);
+                            GraphicsManager.EffectMonochrome.Parameters["b"].SetValue(colour.B / 255f);
                         }
                         else
                         {
@@ -147,9 +147,9 @@ namespace Melrivik.Modules
                             {
                                 var playerFrame = IsoEngine.EntityManager.GetEntityFrame(FrameType.Base, GameVariation.PlayerCharacter.ToString(), _fallFrameBase + _fallFrame, true);
 
-                                GraphicsManager.EffectMonochrome.Parameters["r"].SetValue(_invincibilityColour.R / (float)255);
-                                GraphicsManager.EffectMonochrome.Parameters["g"].SetValue(_invincibilityColour.G / (float)255);
-                                GraphicsManager.EffectMonochrome.Parameters["b"].SetValue(_invincibilityColour.B / (float)255);
+                                GraphicsManager.EffectMonochrome.Parameters["r"].SetValue(_invincibilityColour.R / 255f);
+                                GraphicsManager.EffectMonochrome.Parameters["g"].SetValue(_invincibilityColour.G / 255f);
+                                GraphicsManager.EffectMonochrome.Parameters["b"].SetValue(_invincibilityColour.B / 255f);
                                 GraphicsManager.MainSpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, GraphicsManager.EffectMonochrome, null);
                                 GraphicsManager.Draw(playerFrame, new Vector2(216, 133 - (_stateCounter * 2)), Color.White);
 
@@ -220,8 +220,8 @@ namespace Melrivik.Modules
                 if (_state == GameLoopState.LivesGone)
                 {
                     GraphicsManager.Draw(GraphicsManager.ScreenStipple, new Vector2(0, 0), Color.White);
-                    GraphicsManager.DrawRectangle(new Rectangle(0, 0, 480, 350 - _stateCounter), GraphicsManager.GetColour(0));
-                    GraphicsManager.DrawRectangle(new Rectangle(0, 270 - (350 - _stateCounter), 480, 350 - _stateCounter), GraphicsManager.GetColour(0));
+                    GraphicsManager.DrawRectangle(new Rectangle(0, 0, GraphicsManager.ScreenWidth, LIVES_GONE_TIME - _stateCounter), GraphicsManager.GetColour(0));
+                    GraphicsManager.DrawRectangle(new Rectangle(0, GraphicsManager.ScreenHeight - (LIVES_GONE_TIME - _stateCounter), GraphicsManager.ScreenWidth, LIVES_GONE_TIME - _stateCounter), GraphicsManager.GetColour(0));
 
                     var borderColour = _stateCounter < 141 ? GraphicsManager.GetColour(9) : GraphicsManager.GetColour(9 + ((_stateCounter - 141) / 30));
                     GraphicsManager.Draw(GameOverBorder, new Vector2(160, _popupPosition + 43), borderColour);
@@ -346,14 +346,14 @@ namespace Melrivik.Modules
 
                             if (_pockets[i].ID == "Lightning")
                             {
-                                var lightningSubUsage = _lightningUsage - ((_lightningUsage / 640) * 640);
-                                DrawPocketUsage(i, (_lightningUsage / 640) + 1, lightningSubUsage);
+                                var lightningSubUsage = _lightningUsage - ((_lightningUsage / USAGE_LEVEL) * USAGE_LEVEL);
+                                DrawPocketUsage(i, (_lightningUsage / USAGE_LEVEL) + 1, lightningSubUsage);
                             }
 
                             if (_pockets[i].ID == "Hourglass")
                             {
-                                var hourglassSubUsage = _hourglassUsage - ((_hourglassUsage / 640) * 640);
-                                DrawPocketUsage(i, (_hourglassUsage / 640) + 1, hourglassSubUsage);
+                                var hourglassSubUsage = _hourglassUsage - ((_hourglassUsage / USAGE_LEVEL) * USAGE_LEVEL);
+                                DrawPocketUsage(i, (_hourglassUsage / USAGE_LEVEL) + 1, hourglassSubUsage);
                             }
 
                             GraphicsManager.MainSpriteBatch.End();
@@ -529,7 +529,7 @@ namespace Melrivik.Modules
                                 yOffset = 240 - (_bossModeCounter * 24);
 
                             GraphicsManager.Draw(GraphicsManager.BossMode, new Vector2(0, yOffset), Color.White);
-                            GraphicsManager.Draw(GraphicsManager.BossModeCode, new Rectangle(0, _bossModeCursor, 351, 224), new Vector2(0, 46 + yOffset), Color.White);
+                            GraphicsManager.Draw(GraphicsManager.BossModeCode, new Rectangle(0, _bossModeCursor, 351, BOSS_MODE_VIEW_HEIGHT), new Vector2(0, 46 + yOffset), Color.White);
                             GraphicsManager.DrawRectangle(new Rectangle(352, 100 + _bossModeCursor / 20, 5, 15), GraphicsManager.GetColour(5));
 
                             if (_bossModeCounter > 10 && _bossModeCounter < 60)

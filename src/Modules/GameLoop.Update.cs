@@ -79,11 +79,9 @@ namespace Melrivik.Modules
 
 		public override ModuleAction Update(GameTime gameTime)
 		{
-			var result = ModuleAction.Continue;
-
 			GameHelper.Input.RefreshState();
 
-			result = UpdatePopup();
+			var result = UpdatePopup();
 
 			if (_freeze || result != ModuleAction.Continue)
 				return result;

@@ -392,7 +392,7 @@ namespace Melrivik.Modules
                 var colour = GraphicsManager.GetColour(i == _current.Cursor ? 15 : 7);
 
                 if (i == _current.Cursor)
-                    GraphicsManager.DrawRectangle(new Rectangle((int)_current.Position.X - 6, y - 3, 480 - (int)_current.Position.X * 2 + 12, 15), GraphicsManager.GetColour(1));
+                    GraphicsManager.DrawRectangle(new Rectangle((int)_current.Position.X - 6, y - 3, GraphicsManager.ScreenWidth - (int)_current.Position.X * 2 + 12, 15), GraphicsManager.GetColour(1));
 
                 GraphicsManager.DrawText(Font.Main, (int)_current.Position.X, y, option.Text, GraphicsManager.Alignment.Left, colour);
 

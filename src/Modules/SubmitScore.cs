@@ -288,7 +288,7 @@ namespace Melrivik.Modules
             _cursorBlink++;
             if (_cursorBlink == 40) { _cursorBlink = 0; }
 
-            if (_animationCounter < _CHAR_LIMIT) { _animationCounter++; }
+            if (_animationCounter < 20) { _animationCounter++; }
             if (_stageCounter > 0) { _stageCounter--; }
 
             return result;
@@ -323,7 +323,7 @@ namespace Melrivik.Modules
 
                     // Name box
                     if (_name.Length == _CHAR_LIMIT) { GraphicsManager.DrawText(Font.Score, 240, 65, _name, GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(15), 0); }
-                    else if (_cursorBlink < _CHAR_LIMIT) GraphicsManager.DrawText(Font.Score, 240, 65, _name + "_", GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(15), 0);
+                    else if (_cursorBlink < 20) GraphicsManager.DrawText(Font.Score, 240, 65, _name + "_", GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(15), 0);
                     else { GraphicsManager.DrawText(Font.Score, 240, 65, _name + "]", GraphicsManager.Alignment.Centre, GraphicsManager.GetColour(15), 0); }
 
                     // Cursor

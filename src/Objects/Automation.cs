@@ -209,7 +209,7 @@ namespace Melrivik.Objects
                 }
 
                 // Sound
-                if ((int)automationEvent.Sound != 0)
+                if (automationEvent.Sound != SoundManager.SFX.None)
                 {
                     SoundManager.PlaySound(automationEvent.Sound);
                 }
