@@ -377,7 +377,7 @@ namespace Melrivik.Modules
 
                                 GraphicsManager.DrawText(Font.Main, 90, 99 + (index * 13) - (_animationCounter), _scores[index].Position.ToString(), GraphicsManager.Alignment.Left, colour, 0);
                                 GraphicsManager.DrawText(Font.Main, 120, 99 + (index * 13) - (_animationCounter), _scores[index].Name, GraphicsManager.Alignment.Left, colour, 0);
-                                GraphicsManager.DrawText(Font.Main, 305, 99 + (index * 13) - (_animationCounter), _scores[index].TimeTaken.ToString(), GraphicsManager.Alignment.Left, colour, 0);
+                                GraphicsManager.DrawText(Font.Main, 305, 99 + (index * 13) - (_animationCounter), _scores[index].TimeTaken, GraphicsManager.Alignment.Left, colour, 0);
                                 GraphicsManager.DrawText(Font.Main, 389, 99 + (index * 13) - (_animationCounter), _scores[index].RoomsVisited.ToString("00") + "%", GraphicsManager.Alignment.Right, colour, 0);
                             }
 
